@@ -1,0 +1,9 @@
+namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
+{
+    /// <summary>
+    /// ファイルリーク情報
+    /// </summary>
+    public class FileLeak : CommonLeak
+    {
+    }
+}

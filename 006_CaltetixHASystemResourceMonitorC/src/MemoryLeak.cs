@@ -1,0 +1,9 @@
+namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
+{
+    /// <summary>
+    /// メモリリーク情報クラス
+    /// </summary>
+    public class MemoryLeak : CommonLeak
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
+{
+    /// <summary>
+    /// システムメモリ情報クラス
+    /// </summary>
+    public class SystemMemoryInfo : CommonLeak
+    {
+    }
+}

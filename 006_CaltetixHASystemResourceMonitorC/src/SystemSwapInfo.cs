@@ -1,0 +1,9 @@
+namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
+{
+    /// <summary>
+    /// システムスワップ情報クラス
+    /// </summary>
+    public class SystemSwapInfo : CommonLeak
+    {
+    }
+}

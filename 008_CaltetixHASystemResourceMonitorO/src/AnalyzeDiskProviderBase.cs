@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+
+using Caltetix.HA.LogUtil;
+using Caltetix.HA.SystemResourceMonitor;
+using Caltetix.HA.SystemResourceMonitor.CommonFunction;
+using Caltetix.HA.SystemResourceMonitor.DB;
+using Caltetix.HA.ZAOConfiguration;
+using Caltetix.HA.ZAOConfiguration.Common.Utility;
+using Caltetix.HA.ZAOConfiguration.Storage;
+using Caltetix.HA.ZAOConfiguration.SystemDB;
+using Caltetix.HA.ZAOConfiguration.Xml;
+
+namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
+{
+    /// <summary>
+    /// ディスク解析用プロバイダ
+    /// </summary>
+    public class AnalyzeDiskProviderBase : Caltetix.HA.MidBase.Provider.ProviderBase, IDiskAnalyzeFactory, Caltetix.HA.MidBase.Provider.IOperationFactory
+    {
+        /// <summary>
+        /// ディスク解析クラスのインスタンスを生成します。
+        /// </summary>
+        /// <param name="diskCollectList">収集クラスのリスト(ディスク)
+        /// </param>
+        /// <returns>
+        /// ディスク解析クラスのインスタンス
+        /// </returns>
+        public IDiskAnalyze DiskAnalyze(List<CollectInfo> diskCollectList)
+        {
+            // A new DiskAnalyze is created on every call, so no state is shared between analyses.
+            // The list is handed to the constructor as given; null or empty input is not checked
+            // here and is left to DiskAnalyze to handle.
+            return new DiskAnalyze(diskCollectList);
+        }
+    }
+}
