@@ -89,7 +89,7 @@ namespace Caltetix.HA.MidBase.Util
 				string source = ProcessName;
 				if (!System.Diagnostics.EventLog.SourceExists(source))
 					System.Diagnostics.EventLog.CreateEventSource(source, "Application");
-				System.Diagnostics.EventLog.WriteEntry(source, message, type, (int)(id & 0xFFFF));
+				System.Diagnostics.EventLog.WriteEvent(source, new EventInstance(id, 0, type), isInc ? strings : new string[0]);
 			}
 			catch (Exception ex)
 			{

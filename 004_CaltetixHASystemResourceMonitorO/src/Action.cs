@@ -171,7 +171,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ErrorTime = systemInfo.SystemCpuInfo.ErrorTime;
 						eventInfo.ProcessFullName = null;
 						eventInfo.ProcessArgument = null;
-						eventInfo.ErrType = ErrType.CPU;
+						eventInfo.ErrType = ErrType.cpu;
 						eventInfo.CurrentSize = systemInfo.SystemCpuInfo.CpuUtilization; //CPU使用率
 						eventInfo.InitSize = 0;
 						// The CPU value is a percentage, so the ceiling is fixed at 100 and the
@@ -195,7 +195,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.ErrorTime = systemInfo.SystemCpuInfo.ErrorTime;
 								scriptInfo.ProcessFullName = null;
 								scriptInfo.ProcessArgument = null;
-								scriptInfo.ErrType = ErrType.CPU;
+								scriptInfo.ErrType = ErrType.cpu;
 									scriptInfo.CurrentSize = systemInfo.SystemCpuInfo.CpuUtilization; //CPU使用率
 								scriptInfo.InitSize = 0;
 								scriptInfo.MaxSize = 100;
@@ -206,7 +206,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptExecFlg = true;
 								ActionRunscript(scriptInfo);
 							}else{
-								LogUtilCLP.Trace(string.Format(Resource.SystemLeakScriptNull, ErrType.CPU));
+								LogUtilCLP.Trace(string.Format(Resource.SystemLeakScriptNull, ErrType.cpu));
 							}
 						} else {
 							LogUtilCLP.Trace(Resource.SystemActionDisable);
@@ -229,7 +229,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ErrorTime = systemInfo.SystemMemoryInfo.ErrorTime;
 						eventInfo.ProcessFullName = null;
 						eventInfo.ProcessArgument = null;
-						eventInfo.ErrType = ErrType.SYSMEMORY;
+						eventInfo.ErrType = ErrType.memsize;
 						eventInfo.CurrentSize = systemInfo.SystemMemoryInfo.CurrentSize;
 						eventInfo.InitSize = systemInfo.SystemMemoryInfo.InitSize;
 						eventInfo.MaxSize = systemInfo.SystemMemoryInfo.TotalSize;
@@ -249,7 +249,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.ErrorTime = systemInfo.SystemMemoryInfo.ErrorTime;
 								scriptInfo.ProcessFullName = null;
 								scriptInfo.ProcessArgument = null;
-								scriptInfo.ErrType = ErrType.SYSMEMORY;
+								scriptInfo.ErrType = ErrType.memsize;
 								scriptInfo.CurrentSize = systemInfo.SystemMemoryInfo.CurrentSize;
 								scriptInfo.InitSize = systemInfo.SystemMemoryInfo.InitSize;
 								scriptInfo.MaxSize = systemInfo.SystemMemoryInfo.TotalSize;
@@ -258,7 +258,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptExecFlg = true;
 								ActionRunscript(scriptInfo);
 							}else{
-								LogUtilCLP.Trace(string.Format(Resource.SystemLeakScriptNull, ErrType.SYSMEMORY));
+								LogUtilCLP.Trace(string.Format(Resource.SystemLeakScriptNull, ErrType.memsize));
 							}
 						} else {
 							LogUtilCLP.Trace(Resource.SystemActionDisable);
@@ -281,7 +281,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ErrorTime = systemInfo.SystemSwapInfo.ErrorTime;
 						eventInfo.ProcessFullName = null;
 						eventInfo.ProcessArgument = null;
-						eventInfo.ErrType = ErrType.SYSSWAP;
+						eventInfo.ErrType = ErrType.swchunk;
 						eventInfo.CurrentSize = systemInfo.SystemSwapInfo.CurrentSize;
 						eventInfo.InitSize = systemInfo.SystemSwapInfo.InitSize;
 						eventInfo.MaxSize = systemInfo.SystemSwapInfo.TotalSize;
@@ -301,7 +301,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.ErrorTime = systemInfo.SystemSwapInfo.ErrorTime;
 								scriptInfo.ProcessFullName = null;
 								scriptInfo.ProcessArgument = null;
-								scriptInfo.ErrType = ErrType.SYSSWAP;
+								scriptInfo.ErrType = ErrType.swchunk;
 								scriptInfo.CurrentSize = systemInfo.SystemSwapInfo.CurrentSize;
 								scriptInfo.InitSize = systemInfo.SystemSwapInfo.InitSize;
 								scriptInfo.MaxSize = systemInfo.SystemSwapInfo.TotalSize;
@@ -310,7 +310,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptExecFlg = true;
 								ActionRunscript(scriptInfo);
 							}else{
-								LogUtilCLP.Trace(string.Format(Resource.SystemLeakScriptNull, ErrType.SYSSWAP));
+								LogUtilCLP.Trace(string.Format(Resource.SystemLeakScriptNull, ErrType.swchunk));
 							}
 						} else {
 							LogUtilCLP.Trace(Resource.SystemActionDisable);
@@ -357,7 +357,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 						eventInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 						eventInfo.ResourceTag = "MEMORY_LEAK";
-						eventInfo.ErrType = ErrType.MEMORY;
+						eventInfo.ErrType = ErrType.memleak;
 						eventInfo.ErrorTime = analyzeProcessInfo.MemoryLeak.ErrorTime;
 						eventInfo.CurrentSize = analyzeProcessInfo.MemoryLeak.CurrentSize;
 						eventInfo.InitSize = analyzeProcessInfo.MemoryLeak.InitSize;
@@ -377,7 +377,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								killInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 								killInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 								killInfo.ResourceTag = "MEMORY_LEAK";
-								killInfo.ErrType = ErrType.MEMORY;
+								killInfo.ErrType = ErrType.memleak;
 								killInfo.ErrorTime = analyzeProcessInfo.MemoryLeak.ErrorTime;
 								killInfo.CurrentSize = analyzeProcessInfo.MemoryLeak.CurrentSize;
 								killInfo.InitSize = analyzeProcessInfo.MemoryLeak.InitSize;	
@@ -388,7 +388,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								deleteProcessIdFlag = true;
 								ActionRunKill(killInfo);
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.MEMORY, processName , analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.memleak, processName , analyzeProcessInfo.Processid));
 							}
 							// Call Script
 							if (sgMemoryLeakScriptExec != null) {
@@ -401,7 +401,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 								scriptInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 								scriptInfo.ResourceTag = "MEMORY_LEAK";
-								scriptInfo.ErrType = ErrType.MEMORY;
+								scriptInfo.ErrType = ErrType.memleak;
 								scriptInfo.ErrorTime = analyzeProcessInfo.MemoryLeak.ErrorTime;
 								scriptInfo.CurrentSize = analyzeProcessInfo.MemoryLeak.CurrentSize;
 								scriptInfo.InitSize = analyzeProcessInfo.MemoryLeak.InitSize;	
@@ -409,10 +409,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.UpdateCount = analyzeProcessInfo.MemoryLeak.UpdateCount;
 								ActionRunscript(scriptInfo);
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.MEMORY, processName , analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.memleak, processName , analyzeProcessInfo.Processid));
 							}
 						} else {
-							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.MEMORY, processName, analyzeProcessInfo.Processid));
+							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.memleak, processName, analyzeProcessInfo.Processid));
 						}
 					}
 
@@ -433,7 +433,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 						eventInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 						eventInfo.ResourceTag = "FILE_LEAK";
-						eventInfo.ErrType = ErrType.FILE;
+						eventInfo.ErrType = ErrType.fileleak;
 						eventInfo.ErrorTime = analyzeProcessInfo.FileLeak.ErrorTime;
 						eventInfo.CurrentSize = analyzeProcessInfo.FileLeak.CurrentSize;
 						eventInfo.InitSize = analyzeProcessInfo.FileLeak.InitSize;
@@ -456,7 +456,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									killInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 									killInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 									killInfo.ResourceTag = "FILE_LEAK";
-									killInfo.ErrType = ErrType.FILE;
+									killInfo.ErrType = ErrType.fileleak;
 									killInfo.ErrorTime = analyzeProcessInfo.FileLeak.ErrorTime;
 									killInfo.CurrentSize = analyzeProcessInfo.FileLeak.CurrentSize;
 									killInfo.InitSize = analyzeProcessInfo.FileLeak.InitSize;	
@@ -465,10 +465,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									deleteProcessIdFlag = true;
 									ActionRunKill(killInfo);
 								} else {
-									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakStopFlgIsTrue, ErrType.FILE, processName, analyzeProcessInfo.Processid));
+									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakStopFlgIsTrue, ErrType.fileleak, processName, analyzeProcessInfo.Processid));
 								}
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.FILE, processName, analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.fileleak, processName, analyzeProcessInfo.Processid));
 							}
 							// Call Script
 							if (sgFileLeakScriptExec != null) {
@@ -481,7 +481,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 								scriptInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 								scriptInfo.ResourceTag = "FILE_LEAK";
-								scriptInfo.ErrType = ErrType.FILE;
+								scriptInfo.ErrType = ErrType.fileleak;
 								scriptInfo.ErrorTime = analyzeProcessInfo.FileLeak.ErrorTime;
 								scriptInfo.CurrentSize = analyzeProcessInfo.FileLeak.CurrentSize;
 								scriptInfo.InitSize = analyzeProcessInfo.FileLeak.InitSize;	
@@ -489,10 +489,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.UpdateCount = analyzeProcessInfo.FileLeak.UpdateCount;
 								ActionRunscript(scriptInfo);
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.FILE, processName , analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.fileleak, processName , analyzeProcessInfo.Processid));
 							}
 						} else {
-							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.FILE, processName, analyzeProcessInfo.Processid));
+							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.fileleak, processName, analyzeProcessInfo.Processid));
 						}
 					}
 
@@ -513,7 +513,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 						eventInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 						eventInfo.ResourceTag = "THREAD_LEAK";
-						eventInfo.ErrType = ErrType.THREADCOUNT;
+						eventInfo.ErrType = ErrType.threadleak;
 						eventInfo.ErrorTime = analyzeProcessInfo.ThreadLeak.ErrorTime;
 						eventInfo.CurrentSize = analyzeProcessInfo.ThreadLeak.CurrentSize;
 						eventInfo.InitSize = analyzeProcessInfo.ThreadLeak.InitSize;
@@ -534,7 +534,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									killInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 									killInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 									killInfo.ResourceTag = "THREAD_LEAK";
-									killInfo.ErrType = ErrType.THREADCOUNT;
+									killInfo.ErrType = ErrType.threadleak;
 									killInfo.ErrorTime = analyzeProcessInfo.ThreadLeak.ErrorTime;
 									killInfo.CurrentSize = analyzeProcessInfo.ThreadLeak.CurrentSize;
 									killInfo.InitSize = analyzeProcessInfo.ThreadLeak.InitSize;	
@@ -543,10 +543,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									deleteProcessIdFlag = true;
 									ActionRunKill(killInfo);
 								} else {
-									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakStopFlgIsTrue, ErrType.THREADCOUNT, processName, analyzeProcessInfo.Processid));
+									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakStopFlgIsTrue, ErrType.threadleak, processName, analyzeProcessInfo.Processid));
 								}
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.THREADCOUNT, processName, analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.threadleak, processName, analyzeProcessInfo.Processid));
 							}
 							// Call Script
 							if (sgThreadLeakScriptExec != null) {
@@ -559,7 +559,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 								scriptInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 								scriptInfo.ResourceTag = "THREAD_LEAK";
-								scriptInfo.ErrType = ErrType.THREADCOUNT;
+								scriptInfo.ErrType = ErrType.threadleak;
 								scriptInfo.ErrorTime = analyzeProcessInfo.ThreadLeak.ErrorTime;
 								scriptInfo.CurrentSize = analyzeProcessInfo.ThreadLeak.CurrentSize;
 								scriptInfo.InitSize = analyzeProcessInfo.ThreadLeak.InitSize;	
@@ -567,10 +567,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 								scriptInfo.UpdateCount = analyzeProcessInfo.ThreadLeak.UpdateCount;
 								ActionRunscript(scriptInfo);
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.THREADCOUNT, processName , analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.threadleak, processName , analyzeProcessInfo.Processid));
 							}
 						} else {
-							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.THREADCOUNT, processName, analyzeProcessInfo.Processid));
+							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.threadleak, processName, analyzeProcessInfo.Processid));
 						}
 					}
 
@@ -591,7 +591,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 						eventInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 						eventInfo.ResourceTag = "CPU_LOAD";
-						eventInfo.ErrType = ErrType.CPU;
+						eventInfo.ErrType = ErrType.cpu;
 						eventInfo.ErrorTime = analyzeProcessInfo.CpuRate.ErrorTime;
 						eventInfo.CurrentSize = analyzeProcessInfo.CpuRate.CpuUtilization; //CPU使用率（現在）
 						eventInfo.InitSize = 0;
@@ -614,7 +614,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									killInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 									killInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 									killInfo.ResourceTag = "CPU_LOAD";
-									killInfo.ErrType = ErrType.CPU;
+									killInfo.ErrType = ErrType.cpu;
 									killInfo.ErrorTime = analyzeProcessInfo.CpuRate.ErrorTime;
 									killInfo.CurrentSize = analyzeProcessInfo.CpuRate.CpuUtilization; //CPU使用率（現在）
 									killInfo.InitSize = 0;
@@ -623,10 +623,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									deleteProcessIdFlag = true;
 									ActionRunKill(killInfo);
 								} else {
-									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakStopFlgIsTrue, ErrType.CPU, processName, analyzeProcessInfo.Processid));
+									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakStopFlgIsTrue, ErrType.cpu, processName, analyzeProcessInfo.Processid));
 								}
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.CPU, processName, analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakkillNull, ErrType.cpu, processName, analyzeProcessInfo.Processid));
 							}
 							// Call Script
 							if (sgCPULoadScriptExec != null) {
@@ -639,7 +639,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									ProcessFullName = analyzeProcessInfo.ProcessFullName,
 									ProcessArgument = analyzeProcessInfo.ProcessArgument,
 									ResourceTag = "CPU_LOAD",
-									ErrType = ErrType.CPU,
+									ErrType = ErrType.cpu,
 									ErrorTime = analyzeProcessInfo.CpuRate.ErrorTime,
 									CurrentSize = analyzeProcessInfo.CpuRate.CpuUtilization, //CPU使用率（現在）
 									InitSize = 0,
@@ -647,10 +647,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									UpdateCount = analyzeProcessInfo.CpuRate.UpdateCount
 								});
 							} else {
-									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.CPU, processName, analyzeProcessInfo.Processid));
+									LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.cpu, processName, analyzeProcessInfo.Processid));
 							}
 						} else {
-							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.CPU, processName, analyzeProcessInfo.Processid));
+							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.cpu, processName, analyzeProcessInfo.Processid));
 						}
 					}
 
@@ -674,7 +674,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.ProcessFullName = analyzeProcessInfo.ProcessFullName;
 						eventInfo.ProcessArgument = analyzeProcessInfo.ProcessArgument;
 						eventInfo.ResourceTag = "PROC_COUNT";
-						eventInfo.ErrType = ErrType.PROCCOUNT;
+						eventInfo.ErrType = ErrType.proc_count;
 						eventInfo.ErrorTime = analyzeProcessInfo.SameNameProc.ErrorTime;
 						// Only the current count is passed on; the baseline, the limit and the
 						// update count are left at the ActionInfo defaults.
@@ -693,15 +693,15 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									ProcessFullName = analyzeProcessInfo.ProcessFullName,
 									ProcessArgument = analyzeProcessInfo.ProcessArgument,
 									ResourceTag = "PROC_COUNT",
-									ErrType = ErrType.PROCCOUNT,
+									ErrType = ErrType.proc_count,
 									ErrorTime = analyzeProcessInfo.SameNameProc.ErrorTime,
 									CurrentSize = analyzeProcessInfo.SameNameProc.CurrentSize
 								});
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.PROCCOUNT, processName, analyzeProcessInfo.Processid));
+								LogUtilCLP.Trace(string.Format(Resource.ProcessLeakScriptNull, ErrType.proc_count, processName, analyzeProcessInfo.Processid));
 							}
 						} else {
-							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.PROCCOUNT, processName, analyzeProcessInfo.Processid));
+							LogUtilCLP.Trace(string.Format(Resource.ProcessActionDisable, ErrType.proc_count, processName, analyzeProcessInfo.Processid));
 						}
 					}
 				}
@@ -877,7 +877,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						eventInfo.SgParameter = "WARNING";
 					}
 					eventInfo.ResourceTag = "DISK_RESOURCE";
-					eventInfo.ErrType = ErrType.DISKFRAGMENT;
+					eventInfo.ErrType = ErrType.fragment;
                     eventInfo.DriveLetter = daoAnalyzeDiskInfoResult.DriveLetter;
 					eventInfo.ErrorTime = daoAnalyzeDiskInfoResult.DiskFragment.ErrorTime;
 					eventInfo.CurrentSize = daoAnalyzeDiskInfoResult.DiskFragment.CurrentRate;
@@ -897,7 +897,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							ActionInfo ScriptInfo = new ActionInfo();
 							ScriptInfo.SgParameter = sgDiskFragmentScriptexec;
 							ScriptInfo.ResourceTag = "DISK_RESOURCE";
-							ScriptInfo.ErrType = ErrType.DISKFRAGMENT;
+							ScriptInfo.ErrType = ErrType.fragment;
 							ScriptInfo.DriveLetter = daoAnalyzeDiskInfoResult.DriveLetter;
 							ScriptInfo.ErrorTime = daoAnalyzeDiskInfoResult.DiskFragment.ErrorTime;
 							ScriptInfo.CurrentSize = daoAnalyzeDiskInfoResult.DiskFragment.CurrentRate;
@@ -912,10 +912,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							ScriptInfo.ProcessArgument = null;
 							ActionRunscript(ScriptInfo);
 						} else {
-							LogUtilCLP.Trace(string.Format(Resource.DiskLeakScriptNull, ErrType.DISKFRAGMENT, daoAnalyzeDiskInfoResult.DriveLetter));
+							LogUtilCLP.Trace(string.Format(Resource.DiskLeakScriptNull, ErrType.fragment, daoAnalyzeDiskInfoResult.DriveLetter));
 						}
 					} else {
-						LogUtilCLP.Trace(string.Format(Resource.DiskActionDisable, ErrType.DISKFRAGMENT, daoAnalyzeDiskInfoResult.DriveLetter));
+						LogUtilCLP.Trace(string.Format(Resource.DiskActionDisable, ErrType.fragment, daoAnalyzeDiskInfoResult.DriveLetter));
 					}
 				}
 			}
@@ -983,7 +983,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SgParameter = "WARNING";
 							}
 							eventInfo.ResourceTag = "DISK_CAPACITY_RATE_NOTICE";
-							eventInfo.ErrType = ErrType.DISKCAPACITY;
+							eventInfo.ErrType = ErrType.filesystem;
 	                        eventInfo.DriveLetter = capacityInfo.DriveLetter;
 							eventInfo.SystemRate = notice_check_rate.ToString();
 							eventInfo.ErrorTime = capacityInfo.DiskCapacity.DiskCapacityRate.NoticeErrorTime;
@@ -1012,7 +1012,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SgParameter = "WARNING";
 							}
 							eventInfo.ResourceTag = "DISK_CAPACITY_RATE_WARNING";
-							eventInfo.ErrType = ErrType.DISKCAPACITY;
+							eventInfo.ErrType = ErrType.filesystem;
 							eventInfo.DriveLetter = capacityInfo.DriveLetter;
 							eventInfo.SystemRate = warning_check_rate.ToString();
 							eventInfo.ErrorTime = capacityInfo.DiskCapacity.DiskCapacityRate.WarningErrorTime;
@@ -1043,7 +1043,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SgParameter = "WARNING";
 							}
 							eventInfo.ResourceTag = "DISK_CAPACITY_SIZE_NOTICE";
-							eventInfo.ErrType = ErrType.DISKCAPACITY;
+							eventInfo.ErrType = ErrType.filesystem;
 							eventInfo.DriveLetter = capacityInfo.DriveLetter;
 							eventInfo.SystemRate = notice_check_size.ToString();
 							eventInfo.ErrorTime = capacityInfo.DiskCapacity.DiskCapacitySize.NoticeErrorTime;
@@ -1074,7 +1074,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SgParameter = "WARNING";
 							}
 							eventInfo.ResourceTag = "DISK_CAPACITY_SIZE_WARNING";
-							eventInfo.ErrType = ErrType.DISKCAPACITY;
+							eventInfo.ErrType = ErrType.filesystem;
 							eventInfo.DriveLetter = capacityInfo.DriveLetter;
 							eventInfo.SystemRate = warning_check_size.ToString();
 							eventInfo.ErrorTime = capacityInfo.DiskCapacity.DiskCapacitySize.WarningErrorTime;
@@ -1102,7 +1102,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									ActionRunscript(new ActionInfo() {
 										SgParameter = sgDiskCapacityScriptexec,
 										ResourceTag = "DISK_CAPACITY",
-										ErrType = ErrType.DISKCAPACITY,
+										ErrType = ErrType.filesystem,
 										DriveLetter = capacityInfo.DriveLetter,
 										ErrorTime = null,
 										CurrentSize = 0,
@@ -1118,10 +1118,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 										CurrentRate = 0
 									});
 								} else {
-									LogUtilCLP.Trace(string.Format(Resource.DiskCapacityLeakScriptNull, ErrType.DISKCAPACITY, capacityInfo.DriveLetter));
+									LogUtilCLP.Trace(string.Format(Resource.DiskCapacityLeakScriptNull, ErrType.filesystem, capacityInfo.DriveLetter));
 								}
 							} else {
-								LogUtilCLP.Trace(string.Format(Resource.DiskCapacityActionDisable, ErrType.DISKCAPACITY, capacityInfo.DriveLetter));
+								LogUtilCLP.Trace(string.Format(Resource.DiskCapacityActionDisable, ErrType.filesystem, capacityInfo.DriveLetter));
 							}
 						}
 					}

@@ -64,9 +64,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 // Get allow list or deny list
                 List<string> procList = ConfigurationFile.ActionProcessConfig.GetName();
                 // Processing in case of allow list
-                if (ConfigurationFile.ActionProcessConfig.Exclusion == ActionProcessMode.INCLUDE)
+                if (ConfigurationFile.ActionProcessConfig.Exclusion == ActionProcessMode.Allow)
                 {
-                    // In INCLUDE mode, a process is stopped only if IsExistProcess finds it in the
+                    // In Allow mode, a process is stopped only if IsExistProcess finds it in the
                     // list.
                     if (!this.IsExistProcess(procList, actionInfo.ProcessFullName, actionInfo.ProcessName, actionInfo.ProcessArgument))
                     {
@@ -79,9 +79,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 }
 
                 // Processing in case of deny list
-                else if (ConfigurationFile.ActionProcessConfig.Exclusion == ActionProcessMode.EXCLUDE)
+                else if (ConfigurationFile.ActionProcessConfig.Exclusion == ActionProcessMode.Deny)
                 {
-                    // In EXCLUDE mode, a process found in the list is protected. With any other
+                    // In Deny mode, a process found in the list is protected. With any other
                     // mode, the list is not checked at all.
                     if (this.IsExistProcess(procList, actionInfo.ProcessFullName, actionInfo.ProcessName, actionInfo.ProcessArgument))
                     {

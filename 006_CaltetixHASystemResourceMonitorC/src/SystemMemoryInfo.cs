@@ -5,5 +5,9 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
     /// </summary>
     public class SystemMemoryInfo : CommonLeak
     {
+        /// <summary>
+        /// 物理メモリの総サイズ
+        /// </summary>
+        public ulong TotalSize { get; set; }
     }
 }

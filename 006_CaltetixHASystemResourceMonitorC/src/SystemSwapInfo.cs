@@ -5,5 +5,9 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
     /// </summary>
     public class SystemSwapInfo : CommonLeak
     {
+        /// <summary>
+        /// スワップの総サイズ
+        /// </summary>
+        public ulong TotalSize { get; set; }
     }
 }

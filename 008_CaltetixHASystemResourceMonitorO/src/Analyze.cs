@@ -953,7 +953,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             }
             // ANALYZE_FILE_SIZE and ANALYZE_FILE_NUM must parse as integers; they are passed to
             // the rotating writer.
-            XMLCommon xmlCommon = new XMLCommon(outputpath, XMLMode.CREATE, int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_SIZE")), int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_NUM")), true, false);
+            XMLCommon xmlCommon = new XMLCommon(outputpath, XMLMode.Write, int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_SIZE")), int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_NUM")), true, false);
             xmlCommon.SetStartElement("hasrm_analyze_list");
                 xmlCommon.SetStartElement("Analyze");
                     xmlCommon.SetStartElement("Header");
@@ -1241,7 +1241,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
         private bool IsTargetProcess(string configName, string processName)
         {
             string checkWord = "";
-            MatchingPattern mode = MatchingPattern.EQUAL;
+            MatchingPattern mode = MatchingPattern.PERFECT_MATCH;
             bool ret = false;
 
             // 照合語の決定
@@ -1261,12 +1261,12 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // literally.
             if (checkWord.EndsWith("*"))
             {
-                mode |= (MatchingPattern.MIDDLE);
+                mode |= (MatchingPattern.FORWARD_MATCH);
                 checkWord = checkWord.Remove(checkWord.Length - 1, 1);
             }
             if (checkWord.StartsWith("*"))
             {
-                mode |= (MatchingPattern.FRONT);
+                mode |= (MatchingPattern.BACKWARD_MATCH);
                 checkWord = checkWord.Remove(0, 1);
             }
 
@@ -1274,25 +1274,25 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             switch (mode)
             {
                 // No "*" needs an exact match against the full command line passed in.
-                case MatchingPattern.EQUAL:
+                case MatchingPattern.PERFECT_MATCH:
                     if (processName == checkWord)
                     {
                         ret = true;
                     }
                     break;
-                case MatchingPattern.MIDDLE:
+                case MatchingPattern.FORWARD_MATCH:
                     if (processName.StartsWith(checkWord))
                     {
                         ret = true;
                     }
                     break;
-                case MatchingPattern.FRONT:
+                case MatchingPattern.BACKWARD_MATCH:
                     if (processName.EndsWith(checkWord))
                     {
                         ret = true;
                     }
                     break;
-                case (MatchingPattern.MIDDLE | MatchingPattern.FRONT):
+                case (MatchingPattern.FORWARD_MATCH | MatchingPattern.BACKWARD_MATCH):
                     if (processName.Contains(checkWord))
                     {
                         ret = true;

@@ -1,14 +1,7 @@
 using System.Collections.Generic;
 
-using Caltetix.HA.LogUtil;
 using Caltetix.HA.SystemResourceMonitor;
 using Caltetix.HA.SystemResourceMonitor.CommonFunction;
-using Caltetix.HA.SystemResourceMonitor.DB;
-using Caltetix.HA.ZAOConfiguration;
-using Caltetix.HA.ZAOConfiguration.Common.Utility;
-using Caltetix.HA.ZAOConfiguration.Storage;
-using Caltetix.HA.ZAOConfiguration.SystemDB;
-using Caltetix.HA.ZAOConfiguration.Xml;
 
 namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 {

@@ -208,7 +208,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // File size and file count limits come from the DISKCAPACITY options and must parse as
             // ints, or the output fails here.
             XMLCommon xmlCommon = new XMLCommon(
-                fileName, XMLMode.ANALYZE, int.Parse(ConfigurationFile.HaSrmConfig.GetOptionValue("DISKCAPACITY").GetValue("ANALYZE_FILE_SIZE")),
+                fileName, XMLMode.Write, int.Parse(ConfigurationFile.HaSrmConfig.GetOptionValue("DISKCAPACITY").GetValue("ANALYZE_FILE_SIZE")),
                 int.Parse(ConfigurationFile.HaSrmConfig.GetOptionValue("DISKCAPACITY").GetValue("ANALYZE_FILE_NUM")),
                 true, false);
             xmlCommon.SetStartElement("hasrm_diskcapacity_analyze_list");

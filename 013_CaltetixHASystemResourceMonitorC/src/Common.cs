@@ -74,7 +74,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 		/// <returns>インストールパス</returns>
 		public static string GetInstallPath()
 		{
-			string BINDIR = @"\bin";
+			string BINDIR = System.IO.Path.DirectorySeparatorChar + "bin";
 			//フルパス化したときにファイル名がついてくるケースがある。
 			string cmdpath = Application.StartupPath;
 			LogUtilCLP.Trace("StartupPath = " + cmdpath);

@@ -1,0 +1,9 @@
+namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
+{
+    /// <summary>
+    /// キャッシュ情報クラスです。
+    /// </summary>
+    public class PerfOSCache : SRMTableBase
+    {
+    }
+}

@@ -1,0 +1,20 @@
+namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
+{
+    /// <summary>
+    /// システムCPU使用率計算用の前回CPU時間情報クラスです。
+    /// </summary>
+    public class SystemCpuTimeInfo : SRMTableBase
+    {
+        /// <summary> CPU使用率 </summary>
+        public uint CPUUtilization { get; set; }
+
+        /// <summary> 特権モードのCPU時間（100ns単位） </summary>
+        public ulong PercentPrivilegedTime { get; set; }
+
+        /// <summary> ユーザーモードのCPU時間（100ns単位） </summary>
+        public ulong PercentUserTime { get; set; }
+
+        /// <summary> 取得時のタイムスタンプ（100ns単位） </summary>
+        public ulong Timestamp_Sys100NS { get; set; }
+    }
+}
