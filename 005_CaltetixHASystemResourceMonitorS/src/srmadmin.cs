@@ -57,7 +57,7 @@ namespace Caltetix.HA.SystemResourceMonitor.SrmadminFunction
         public static ArgsInfo GetArgsInfo(string[] args)
         {
             bool isHelp = false;
-            EventControlType type = EventControlType.None;
+            EventControlType type = EventControlType.Unknown;
             string monname = "";
 
             // At most two option pairs fit, for example "-c start -m name". Repeated options are
@@ -189,7 +189,7 @@ namespace Caltetix.HA.SystemResourceMonitor.SrmadminFunction
 
                 // A parse with neither -c nor -h is an error. When -h is given, help wins over any
                 // -c, and nothing is executed.
-                if (argsInfo.Type == EventControlType.None && !argsInfo.IsHelp)
+                if (argsInfo.Type == EventControlType.Unknown && !argsInfo.IsHelp)
                 {
                     Console.WriteLine(Resource.ArgumentFormatError + Environment.NewLine + argsInfo.Usage);
                     return 1;

@@ -561,14 +561,14 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
                 // The native component is called only in the foreground. Exceptions are traced and
                 // do not stop the OSystem update below.
-                if( !CommonFunction.Common.IsBackGround() )
+                if( !CommonFunction.Common.IsBackGroundAll() )
                 {
                     try{
                         clprdcomuReturnFlag = rdcomu_trans(
                             (long)nowticktime.TotalSeconds,
                             info3.CPUUtilization,
-                            info3.TotalVisibleMemorySize,
-                            info3.FreePhysicalMemory);
+                            info3.FreePhysicalMemory,
+                            info3.TotalVisibleMemorySize);
 
                         // Only logs when the return code changes, to avoid tracing the same
                         // failure every cycle.

@@ -391,7 +391,6 @@ namespace System.Management
                 p.Add("DriveType", type);
                 p.Add("FileSystem", ready ? d.DriveFormat : null);
                 p.Add("FreeSpace", ready ? (object)(ulong)d.TotalFreeSpace : null);
-                p.Add("Label", ready ? d.VolumeLabel : null);
                 p.Add("Name", d.Name);
                 rows.Add(p);
             }

@@ -242,7 +242,7 @@ namespace Caltetix
             sNodeAddress = xmlValue[CONFIG_NODEADDRESS];
             if (sNodeAddress.Length == 0){
                 Console.WriteLine(MSG_NG_MSG, MSG_NUM_ADD);
-                return retcode;
+                return EXIT_ABNORMAL;
             }
             node_list[0] = string.Copy(sNodeAddress);
 

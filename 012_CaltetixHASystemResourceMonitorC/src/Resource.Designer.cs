@@ -1,0 +1,86 @@
+namespace Caltetix.HA.SystemResourceMonitor.CollectDiskFunction {
+    /// <summary>
+    ///   ローカライズされた文字列などを検索するための、厳密に型指定されたリソース クラスです。
+    /// </summary>
+    // このクラスは StronglyTypedResourceBuilder クラスが ResGen
+    // または Visual Studio のようなツールを使用して自動生成されました。
+    // メンバーを追加または削除するには、.ResX ファイルを編集して、/str オプションと共に
+    // ResGen を実行し直すか、または VS プロジェクトをビルドし直します。
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "4.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    internal class Resource {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
+        internal Resource() {
+        }
+        
+        /// <summary>
+        ///   このクラスで使用されているキャッシュされた ResourceManager インスタンスを返します。
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("Caltetix.HA.SystemResourceMonitor.CollectDiskFunction.Resource", typeof(Resource).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   厳密に型指定されたこのリソース クラスを使用して、すべての検索リソースの
+        ///   現在のスレッドの CurrentUICulture プロパティをオーバーライドします。
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        internal static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+        
+        /// <summary>
+        ///   DefragAnalysis failed for drive {0}. return = {1} に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string ErrorDefragAnalysis {
+            get {
+                return ResourceManager.GetString("ErrorDefragAnalysis", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   An exception occurred. に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string ExceptionOccured {
+            get {
+                return ResourceManager.GetString("ExceptionOccured", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   {0} end. に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string MethodEnd {
+            get {
+                return ResourceManager.GetString("MethodEnd", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   {0} start. に類似しているローカライズされた文字列を検索します。
+        /// </summary>
+        internal static string MethodStart {
+            get {
+                return ResourceManager.GetString("MethodStart", resourceCulture);
+            }
+        }
+    }
+}
