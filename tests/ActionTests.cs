@@ -41,8 +41,8 @@ namespace Caltetix.Tests
             return dir;
         }
 
-        /// <summary>イベント (InstanceID はメッセージ番号の下位 16 ビット) が text を含んで書かれるのを待つ</summary>
-        static string WaitEvent(string dir, int instanceId, string text, int tries = 100)
+        /// <summary>メッセージ番号 id のイベントが置換文字列 strings で書かれるのを待つ</summary>
+        static string WaitEvent(string dir, uint id, int tries, params string[] strings)
         {
             for (int i = 0; i < tries; i++, Thread.Sleep(200))
             {
@@ -51,7 +51,7 @@ namespace Caltetix.Tests
                 foreach (string file in Directory.GetFiles(dir, "*.log", SearchOption.AllDirectories))
                 {
                     string entry = File.ReadAllText(file);
-                    if (entry.Contains("InstanceID: " + instanceId) && entry.Contains(text))
+                    if (entry.Contains("InstanceID: " + id + "\n") && entry.Contains("\n" + string.Join("\0", strings) + "\0"))
                         return entry;
                 }
             }
@@ -63,11 +63,27 @@ namespace Caltetix.Tests
         {
             for (int i = 0; i < 50; i++, Thread.Sleep(200))
             {
-                string cmdline = "/proc/" + pid + "/cmdline";
-                if (!File.Exists(cmdline) || File.ReadAllText(cmdline).Length == 0)
+                try
+                {
+                    if (File.ReadAllText("/proc/" + pid + "/cmdline").Length == 0)
+                        return true;
+                }
+                catch (IOException)
+                {
                     return true;
+                }
             }
             return false;
+        }
+
+        /// <summary>監視リソースをフォアグラウンド (clpsraadmin -c start) に、終わればバックグラウンドに戻す</summary>
+        static void Foreground(string monitor, string type, bool on)
+        {
+            Common.AddBackGround(monitor, type);
+            foreach (string name in Common.GetIsBackGroundDict().Keys.ToList())
+            {
+                if (on) Common.BackGroundOff(name); else Common.BackGroundOn(name);
+            }
         }
 
         [Theory]
@@ -77,15 +93,39 @@ namespace Caltetix.Tests
         {
             string events = EventDir();
             SrmEnv.Load("", SrmEnv.Monitor("psrw", "p1", Psrw + Cpu("")));
-            Common.AddBackGround("p1", "psrw");
-            foreach (string monitor in Common.GetIsBackGroundDict().Keys.ToList())
+            Foreground("p1", "psrw", foreground);
+            try
             {
-                if (foreground) Common.BackGroundOff(monitor); else Common.BackGroundOn(monitor);
+                Act(SrmEnv.Analyze(SrmEnv.Proc(4242, 1000, 100)));
+                // プロセスリソース異常: 監視リソース名, 異常の種類, PID, パス
+                string entry = WaitEvent(events, 0xC0004F86, foreground ? 100 : 10, "p1", "cpu", "4242", "/usr/bin/app");
+                Assert.Equal(foreground, entry != null);
             }
-            Act(SrmEnv.Analyze(SrmEnv.Proc(4242, 1000, 100)));
-            // プロセスリソース異常 (0xC0004F86): 監視リソース名, 異常の種類, PID, パス
-            string entry = WaitEvent(events, 0x4F86, "p1 cpu 4242 /usr/bin/app", foreground ? 100 : 10);
-            Assert.Equal(foreground, entry != null);
+            finally
+            {
+                Foreground("p1", "psrw", false);
+            }
+        }
+
+        [Fact]
+        public void ActionWritesEventForDiskCapacityNotice()
+        {
+            string events = EventDir();
+            SrmEnv.Load("", SrmEnv.Monitor("sraw", "s1", "<DISKCAPACITY><actions><PRACTICE>ENABLE</PRACTICE></actions><mountpoint name=\"1\"><MOUNT_POINT>/</MOUNT_POINT>"
+                + "<RATE><CHECK>ENABLE</CHECK><NOTICE_CHECK>1</NOTICE_CHECK><NOTICE_CHECK_COUNT>1</NOTICE_CHECK_COUNT><WARNING_CHECK>100</WARNING_CHECK></RATE>"
+                + "</mountpoint></DISKCAPACITY>"));
+            Foreground("s1", "sraw", true);
+            try
+            {
+                AnalyzeTests.DiskCycle();
+                Act(AnalyzeTests.DiskCycle());
+                // ディスク容量異常: 監視リソース名, 判定の種類, 注意/警告, マウントポイント
+                Assert.NotNull(WaitEvent(events, 0xC0004F88, 100, "s1", "used rate", "notice", "/"));
+            }
+            finally
+            {
+                Foreground("s1", "sraw", false);
+            }
         }
 
         /// <summary>PROCESS_KILL: ACTION_PROCESS の MODE が Deny なら一覧のものを、Allow なら一覧に無いものを止めない</summary>
@@ -109,11 +149,11 @@ namespace Caltetix.Tests
                 if (killed)
                 {
                     Assert.True(sleep.WaitForExit(40000));
-                    Assert.NotNull(WaitEvent(events, 0x4F6E, "/usr/bin/sleep -x " + sleep.Id));
+                    Assert.NotNull(WaitEvent(events, 0x80004F6E, 100, "/usr/bin/sleep -x", sleep.Id.ToString(), "ENABLE"));
                 }
                 else
                 {
-                    Assert.NotNull(WaitEvent(events, mode == "Deny" ? 0x4F75 : 0x4F74, "/usr/bin/sleep -x " + sleep.Id));
+                    Assert.NotNull(WaitEvent(events, mode == "Deny" ? 0x40004F75u : 0x40004F74u, 100, "/usr/bin/sleep -x", sleep.Id.ToString()));
                     Assert.False(sleep.HasExited);
                 }
             }
@@ -140,8 +180,8 @@ namespace Caltetix.Tests
             SrmEnv.Load("", SrmEnv.Monitor("psrw", "p1", Psrw + Cpu("<SCRIPT_EXEC>" + script + " arg1</SCRIPT_EXEC>")));
 
             Act(SrmEnv.Analyze(SrmEnv.Proc(4242, 1000, 100)));
-            // スクリプトのタイムアウト (0x80004F70)
-            Assert.NotNull(WaitEvent(events, 0x4F70, script + " arg1"));
+            // スクリプトのタイムアウト
+            Assert.NotNull(WaitEvent(events, 0x80004F70, 100, script, "arg1"));
             string[] pidArg = File.ReadAllText(ran).Split(' ');
             Assert.Equal("arg1", pidArg[1].Trim());
             Assert.True(Gone(int.Parse(pidArg[0])));

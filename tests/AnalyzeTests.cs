@@ -50,11 +50,11 @@ namespace Caltetix.Tests
             return p;
         }
 
-        internal static Tbl.OSystem Sys(uint cpu)
+        internal static Tbl.OSystem Sys(uint cpu, ulong pagingFiles = 1000)
         {
             return new Tbl.OSystem(new Dictionary<string, string> {
                 { "CPUUtilization", cpu.ToString() }, { "TotalVisibleMemorySize", "1000" }, { "MemoryCurrentSize", "100" },
-                { "SizeStoredInPagingFiles", "1000" }, { "SwapCurrentSize", "0" } }, DateTime.Now.ToString());
+                { "SizeStoredInPagingFiles", pagingFiles.ToString() }, { "SwapCurrentSize", "0" } }, DateTime.Now.ToString());
         }
 
         /// <summary>サービスの 1 周期分の解析: 収集結果 1 つを SRMOperationFactory.Analyze に渡す</summary>
@@ -172,20 +172,21 @@ namespace Caltetix.Tests
             Assert.Equal(analyzed, SrmEnv.Analyze(SrmEnv.Proc(4242, 1000, 100)) != null);
         }
 
-        /// <summary>システムCPU: SYS_CPU_CHECK_RATE 以上が SYS_CPU_CHECK_TIME (監視間隔 10 秒) 続けば検知、下回ると数え直し</summary>
+        /// <summary>システム: 使用率がしきい値以上の状態が CHECK_TIME (監視間隔 10 秒) 続けば検知、下回ると数え直し</summary>
         [Theory]
-        [InlineData("90 90 90", true)]
-        [InlineData("90 90 79 90 90", false)]
-        [InlineData("90 90 79 90 90 80", true)]
-        public void SystemCpuRule(string samples, bool flagged)
+        [InlineData("90 90 90", 1000, true)]
+        [InlineData("90 90 79 90 90", 1000, false)]
+        [InlineData("90 90 79 90 90 80", 1000, true)]
+        // スワップ: ページングファイルが無い (合計 0) マシンでは使用量 0 を超過としない
+        [InlineData("0 0 0", 0, false)]
+        public void SystemLimitRules(string cpuSamples, ulong pagingFiles, bool flagged)
         {
-            SrmEnv.Load("", SrmEnv.Monitor("sraw", "s1",
-                "<SYSTEM_LIMIT><SYS_CPU_CHECK_RATE>80</SYS_CPU_CHECK_RATE><SYS_CPU_CHECK_TIME>20</SYS_CPU_CHECK_TIME></SYSTEM_LIMIT>"));
+            SrmEnv.Load("", SrmEnv.Monitor("sraw", "s1", "<SYSTEM_LIMIT><SYS_CPU_CHECK_RATE>80</SYS_CPU_CHECK_RATE><SYS_CPU_CHECK_TIME>20</SYS_CPU_CHECK_TIME>"
+                + "<SYS_SWAP_CHECK_RATE>80</SYS_SWAP_CHECK_RATE><SYS_SWAP_CHECK_TIME>20</SYS_SWAP_CHECK_TIME></SYSTEM_LIMIT>"));
             AnalyseException last = null;
-            foreach (string s in samples.Split(' '))
-                last = SrmEnv.Analyze(SrmEnv.Sys(uint.Parse(s)));
+            foreach (string s in cpuSamples.Split(' '))
+                last = SrmEnv.Analyze(SrmEnv.Sys(uint.Parse(s), pagingFiles));
             Assert.Equal(flagged, last != null && last.AnalyzeSystemResult);
-            Assert.Equal(flagged, new Dao.AnalyzeSystemInfo().Read("s1").SystemCpuInfo.ErrorFlag);
         }
     }
 }

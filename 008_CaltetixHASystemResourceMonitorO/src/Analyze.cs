@@ -494,10 +494,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             {
                 analyzeSystemInfo.SystemSwapInfo.MaxSize = os.SwapCurrentSize;
             }
-            // Same share rule as for memory, applied to the paging file size. If the paging file
-            // total is zero, the threshold is zero, so every sample counts as over the rate.
+            // Same share rule as for memory, applied to the paging file size. With no paging file
+            // (total zero) there is no swap to run short of, so no sample counts as over the rate.
             double swapSize = analyzeSystemInfo.SystemSwapInfo.TotalSize * (sgSysSwapCheckRate / 100.0);
-            if (analyzeSystemInfo.SystemSwapInfo.CurrentSize >= swapSize)
+            if (analyzeSystemInfo.SystemSwapInfo.TotalSize != 0 && analyzeSystemInfo.SystemSwapInfo.CurrentSize >= swapSize)
             {
                 analyzeSystemInfo.SystemSwapInfo.UpdateCount++;
 
