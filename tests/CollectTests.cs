@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Caltetix.HA.MidBase.Core;
+using Caltetix.HA.SystemResourceMonitor.CollectDiskFunction;
 using Caltetix.HA.SystemResourceMonitor.CommonFunction;
 using Caltetix.HA.SystemResourceMonitor.ConfigurationFunction;
 using Caltetix.HA.SystemResourceMonitor.OperationFunction;
@@ -112,6 +114,18 @@ namespace Caltetix.Tests
             Assert.Equal(drive.DriveFormat, root.DriveFormat);
             Assert.Equal((ulong)drive.TotalSize, root.TotalSize);
             Assert.True(root.AvailableFreeSpace > 0 && root.TotalFreeSpace >= root.AvailableFreeSpace);
+        }
+
+        /// <summary>012 のライブラリ呼び出し: WMI (Win32_Volume) からローカルディスクを返す。デフラグ分析未対応 (8) は DefragStatus true</summary>
+        [Fact]
+        public void GetDiskInfoAnswersRootVolumeWithTypeAndCapacity()
+        {
+            List<Dictionary<string, string>> disks = CollectDisk.GetDiskInfo();
+            Assert.NotNull(disks);
+            Dictionary<string, string> root = disks.Single(d => d["Name"] == "/");
+            Assert.Equal("3", root["DriveType"]);
+            Assert.Equal(new DriveInfo("/").TotalSize.ToString(), root["Capacity"]);
+            Assert.Equal("true", root["DefragStatus"]);
         }
 
         /// <summary>監視が 1 つでもフォアグラウンドなら rdcomu_trans に CPU と空き/全メモリを宣言順で渡す</summary>
