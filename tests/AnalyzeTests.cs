@@ -91,9 +91,14 @@ namespace Caltetix.Tests
             AnalyseException found = SrmEnv.Analyze(SrmEnv.Proc(4242, 1300, 0));
             Assert.Equal("p1", found.AnalyzeResultDict[4242].ResourceName);
             Assert.True(new Dao.AnalyzeProcessInfo().Read(4242, "app", "20260101000000.000000+000", "p1").MemoryLeak.ErrorFlag);
-            string xml = File.ReadAllText(Path.Combine(dir, "data", "hasrm_analyze_list.xml"));
+            string list = Path.Combine(dir, "data", "hasrm_analyze_list.xml");
+            string xml = File.ReadAllText(list);
             Assert.Contains("<PID>4242</PID>", xml);
             Assert.Contains("<MemoryLeak><ErrorFlag>True</ErrorFlag>", xml);
+            // 他のプロセスがファイルを開いていて追記できなくても、それまでの記録は残る
+            using (new FileStream(list, FileMode.Open, FileAccess.Read, FileShare.None))
+                SrmEnv.Analyze(SrmEnv.Proc(4242, 1400, 0));
+            Assert.Equal(xml, File.ReadAllText(list));
         }
 
         [Fact]

@@ -37,7 +37,7 @@ namespace Caltetix.Tests
         /// <summary>Runs Main(args) with a temp CLPXML_DIR / SCM_DIR (a node entry for server, default this host)
         /// and the stand-in (password "secret", 2 connections); returns the exit code, Main's output and the
         /// stand-in's output.</summary>
-        static int Run(string[] args, string password, string cmdpath, out string output, out string bigip, string server = null)
+        static int Run(string[] args, string password, string cmdpath, out string output, out string bigip, string server = null, string load = "30")
         {
             string dir = Path.Combine(Path.GetTempPath(), "bigip-" + Guid.NewGuid());
             string addr = FreeLoopbackAddress();
@@ -56,7 +56,7 @@ namespace Caltetix.Tests
             File.WriteAllText(Path.Combine(dir, "scm", "clpjra.service"),
                 "DisplayName=clpjra\nPathName=\"" + Path.Combine(dir, "clpjrasvc.exe") + "\"\n");
             string bat = Path.Combine(dir, "clpjra_lbadmin.bat");
-            File.WriteAllText(bat, "#!/bin/sh\necho \"The percent of the load is \\\"30\\\"\"\n");
+            File.WriteAllText(bat, "#!/bin/sh\necho \"The percent of the load is \\\"" + load + "\\\"\"\n");
             Process.Start("chmod", "+x " + bat).WaitForExit();
             string[] names = { "CLPXML_DIR", "SCM_DIR", "ComSpec" };
             string[] saved = Array.ConvertAll(names, Environment.GetEnvironmentVariable);
@@ -119,12 +119,14 @@ namespace Caltetix.Tests
             File.Delete(mark);
         }
 
-        [Fact]
-        public void WeightSetsRatioToHundredMinusLoad()
+        [Theory]
+        [InlineData("30", 70)]
+        [InlineData("27.3%", 73)]
+        public void WeightSetsRatioToHundredMinusLoad(string load, int ratio)
         {
             string output, bigip;
-            Assert.Equal(0, Run(new[] { "weight" }, "secret", "", out output, out bigip));
-            Assert.Contains("set_ratio node_addresses=[127.0.0.1] ratios=[70]", bigip);
+            Assert.Equal(0, Run(new[] { "weight" }, "secret", "", out output, out bigip, load: load));
+            Assert.Contains("set_ratio node_addresses=[127.0.0.1] ratios=[" + ratio + "]", bigip);
         }
 
         [Fact]

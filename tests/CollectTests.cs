@@ -87,11 +87,25 @@ namespace Caltetix.Tests
         [Fact]
         public void CollectFillsOSystemWithCpuMemoryAndSwap()
         {
-            Start();
-            InvokeCollect();
-            Busy();
-            InvokeCollect();
-            OSystem os = new Dao.OSystem().Enumerate().Single();
+            // GMT より西 (負のオフセット) のタイムゾーン
+            string tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "America/St_Johns");
+            TimeZoneInfo.ClearCachedData();
+            OSystem os;
+            try
+            {
+                Start();
+                InvokeCollect();
+                Busy();
+                InvokeCollect();
+                os = new Dao.OSystem().Enumerate().Single();
+                Assert.Equal((int)TimeZoneInfo.Local.GetUtcOffset(DateTime.Now).TotalMinutes, (int)os.CurrentTimeZone);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
             Assert.Equal(Environment.ProcessorCount, (int)os.CPUCount);
             Assert.InRange(os.CPUUtilization, 1u, 100u);
             Assert.True(os.TotalVisibleMemorySize > os.FreePhysicalMemory);
@@ -116,7 +130,7 @@ namespace Caltetix.Tests
             Assert.True(root.AvailableFreeSpace > 0 && root.TotalFreeSpace >= root.AvailableFreeSpace);
         }
 
-        /// <summary>012 のライブラリ呼び出し: WMI (Win32_Volume) からローカルディスクを返す。デフラグ分析未対応 (8) は DefragStatus true</summary>
+        /// <summary>012 のライブラリ呼び出し: WMI (Win32_Volume) からローカルディスクを返す。デフラグ分析未対応 (2) は DefragStatus true</summary>
         [Fact]
         public void GetDiskInfoAnswersRootVolumeWithTypeAndCapacity()
         {

@@ -140,7 +140,17 @@ namespace Caltetix.Tests
         [Fact]
         public void DaoCreatesReadsUpdatesEnumeratesTruncates()
         {
-            Configuration.Init();
+            // アプリケーションフォルダにネイティブライブラリ (.dll) があっても Init は最後まで読む
+            string native = Path.Combine(Path.GetDirectoryName(typeof(Configuration).Assembly.Location), "midbase-native.dll");
+            File.WriteAllBytes(native, new byte[] { 0x7f, (byte)'E', (byte)'L', (byte)'F', 2, 1, 1, 0 });
+            try
+            {
+                Configuration.Init();
+            }
+            finally
+            {
+                File.Delete(native);
+            }
             var dao = new MidBaseSampleDao();
             var row = new MidBaseSampleTable { Value = 1 };
             dao.Create(row);

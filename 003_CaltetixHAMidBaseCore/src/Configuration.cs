@@ -45,9 +45,18 @@ namespace Caltetix.HA.MidBase.Core
       Configuration.ConfigurationInfo = new Dictionary<string, Dictionary<Guid, ITable>>();
       foreach (string file in GetLoadable())
       {
-        // Only the executing assembly's folder is scanned. A file that cannot be loaded, or whose
-        // types cannot be listed, aborts Init partway through.
-        var tables = Configuration.GetTableFromAssembly(Assembly.LoadFrom(file));
+        // Only the executing assembly's folder is scanned. A file that is not a managed assembly
+        // (a native library) is skipped.
+        Assembly assembly;
+        try
+        {
+          assembly = Assembly.LoadFrom(file);
+        }
+        catch (BadImageFormatException)
+        {
+          continue;
+        }
+        var tables = Configuration.GetTableFromAssembly(assembly);
         foreach (var table in tables)
         {
           // The key is the short type name without its namespace. Two table types with the same
@@ -80,9 +89,19 @@ namespace Caltetix.HA.MidBase.Core
     /// <returns>イテレータです。</returns>
     private static IEnumerable<Type> GetTableFromAssembly(Assembly assembly)
     {
-      foreach (var elem in assembly.GetTypes())
+      Type[] types;
+      try
       {
-        if (Configuration.IsValidTable(elem, typeof(ITable)))
+        types = assembly.GetTypes();
+      }
+      catch (ReflectionTypeLoadException e)
+      {
+        // 依存先が無い型は読めないので、読めた型だけを対象にする
+        types = e.Types;
+      }
+      foreach (var elem in types)
+      {
+        if (elem != null && Configuration.IsValidTable(elem, typeof(ITable)))
         {
           yield return elem;
         }

@@ -114,10 +114,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     {
                         // Because 255 bytes is the limit of the event viewer description,
                         // cut the process path if it exceeds 255 bytes.
-                        if (actionInfo.ProcessFullName.Length > 256)
+                        if (actionInfo.ProcessFullName.Length > 255)
                         {
-                            // Paths of 257 or more characters are cut to their first 255. A path
-                            // of exactly 256 characters fails the check and is written whole. The
+                            // Paths of 256 or more characters are cut to their first 255. The
                             // limit counts characters, not bytes.
                             LogUtilCLP.EventLog(3221245830u, true, resourceName, actionInfo.SRAErrType, actionInfo.Processid.ToString(), actionInfo.ProcessFullName.Substring(0, 255));
                         }

@@ -95,12 +95,12 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 // WMI is used to confirm that the PID still belongs to the same program and start
                 // time. This way a reused PID, one now given to a different process, is never
                 // killed.
-                ManagementClass manageProcess = new ManagementClass("Win32_Process");
-                ManagementObjectCollection procInstance = manageProcess.GetInstances();
-
                 chkFlg = false;
 
+                using (ManagementClass manageProcess = new ManagementClass("Win32_Process"))
+                using (ManagementObjectCollection procInstance = manageProcess.GetInstances())
                 foreach (ManagementObject p in procInstance)
+                using (p)
                 {
                     string pid = p["Processid"].ToString();
                     string name = p["Name"].ToString();

@@ -58,8 +58,6 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // All double quotes are taken out of the script name, so quoted paths that contain
             // spaces reach File.Exists without their quotes.
             AnalyzeCommandLine(sgparameter, out scriptName, out argument);
-            // This happens, for example, when the parameter begins with a space, because the first
-            // group matches empty text.
             if (scriptName.Equals(""))
             {
                 LogUtilCLP.Trace(Resource.ScriptNameEmpty);
@@ -137,7 +135,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // of \S*, the match always succeeds.
             Regex r = new Regex("(\"[\\s\\S]+?\"|\\S*) *(.*)");
 
-            Match m = r.Match(str);
+            Match m = r.Match(str.TrimStart());
             
             if (m.Success == false)
             {

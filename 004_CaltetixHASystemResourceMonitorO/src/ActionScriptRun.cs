@@ -80,9 +80,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     else
                     {
                         LogUtilCLP.Info(String.Format(Resource.ScriptComplete, scriptName, arguments));
+                        // Completion of script {0} {1}
+                        LogUtilCLP.EventLog(1073762169u, true, scriptName, arguments);
                     }
-                    // Completion of script {0} {1}
-                    LogUtilCLP.EventLog(1073762169u, true, scriptName, arguments);
 
                 }
                 catch (Win32Exception)

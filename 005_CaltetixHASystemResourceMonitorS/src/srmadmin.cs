@@ -428,6 +428,12 @@ namespace Caltetix.HA.SystemResourceMonitor.SrmadminFunction
                 ev.DeleteFile();
                 throw new OperationException(string.Format(Resource.FailedOperationEvent, type.ToString()));
             }
+            catch (InvalidOperationException)
+            {
+                // The service refused the state change (disabled, for example): the control file goes too.
+                ev.DeleteFile();
+                throw;
+            }
 
             // A false result counts as failure even after the service reached its target state.
             // For start, stop and flush this check alone decides the outcome.

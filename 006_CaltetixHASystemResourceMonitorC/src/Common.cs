@@ -61,6 +61,19 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         }
 
         /// <summary>
+        /// [short]に変換します
+        /// </summary>
+        /// <param name="obj">值オブジェクト</param>
+        /// <param name="key">欲しい値の名前</param>
+        /// <returns>値オブジェクトが無い場合は0、ある場合は要素value</returns>
+        internal static short GetValueToInt16(Dictionary<string, string> obj, string key)
+        {
+            short out_data;
+            short.TryParse(GetValueToString(obj, key), out out_data);
+            return out_data;
+        }
+
+        /// <summary>
         /// [uint]に変換します
         /// </summary>
         /// <param name="obj">值オブジェクト</param>
@@ -102,16 +115,17 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         }
 
         /// <summary>
-        /// [DateTimeTick(uint)]に変換します
+        /// [DateTimeTick(ulong)]に変換します
         /// </summary>
         /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合は0、ある場合は要素value</returns>
         internal static DateTime GetValueToDateTime(Dictionary<string, string> obj, string key)
         {
-            // The parsed uint is taken as raw ticks of 100 ns, so even the uint maximum is under
-            // seven minutes past 0001-01-01; a missing key gives DateTime.MinValue.
-            return new DateTime((long)GetValueToUInt32(obj, key));
+            // The parsed value is taken as ticks of 100 ns; a missing key, or a value past
+            // DateTime.MaxValue, gives DateTime.MinValue like the other getters' 0.
+            ulong ticks = GetValueToUInt64(obj, key);
+            return new DateTime(ticks <= (ulong)DateTime.MaxValue.Ticks ? (long)ticks : 0);
         }
 
         /// <summary>

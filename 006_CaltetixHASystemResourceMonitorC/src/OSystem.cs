@@ -39,7 +39,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         public string CSName { get; private set; }
 
         /// <summary> 時間帯を、現地時間とGMTとの差（分）で表した値 / 現地のタイムゾーン情報 </summary>
-        public ushort CurrentTimeZone { get; private set; }
+        public short CurrentTimeZone { get; private set; }
 
         /// <summary> DEP有効設定状態（on：有効、off：無効） 標準： 32bit上で動くアプリケーションに対するDEP有効設定状態 </summary>
         public bool DataExecutionPrevention_32BitApplications { get; private set; }
@@ -236,9 +236,8 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
             CSCreationClassName = Common.GetValueToString(obj, "CSCreationClassName");
             CSDVersion = Common.GetValueToString(obj, "CSDVersion");
             CSName = Common.GetValueToString(obj, "CSName");
-            // CurrentTimeZone is parsed as ushort, so a negative offset such as "-300" fails to
-            // parse and becomes 0.
-            CurrentTimeZone = Common.GetValueToUInt16(obj, "CurrentTimeZone");
+            // CurrentTimeZone is the signed offset from GMT in minutes, such as "-300" west of GMT.
+            CurrentTimeZone = Common.GetValueToInt16(obj, "CurrentTimeZone");
             // The DEP flags read false when the key is absent, the same as an explicit "False".
             DataExecutionPrevention_32BitApplications = Common.GetValueToBoolean(obj, "DataExecutionPrevention_32BitApplications");
             DataExecutionPrevention_Available = Common.GetValueToBoolean(obj, "DataExecutionPrevention_Available");

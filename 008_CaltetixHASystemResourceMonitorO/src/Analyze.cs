@@ -923,14 +923,17 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
             // Timezoneエレメントの設定値を作成
             string strTimezone = string.Empty;
-            // A negative offset already carries its minus sign from Hours. For offsets between -1
-            // and 0 hours, such as -00:30, Hours is 0 and the sign would show as "+".
-            if (ot.Hours >= 0)
+            // The sign comes from the whole offset, and hours and minutes are written without it.
+            if (ot >= TimeSpan.Zero)
             {
                 strTimezone = "+";
             }
-            // Example: an offset of 9 hours gives "+09:00".
-            strTimezone += string.Format("{0:d2}:{1:d2}", ot.Hours, ot.Minutes);
+            else
+            {
+                strTimezone = "-";
+            }
+            // Example: an offset of 9 hours gives "+09:00", and -3.5 hours gives "-03:30".
+            strTimezone += ot.ToString("hh\\:mm");
 
             // 出力先ファイルパスを決定
             string outputpath;

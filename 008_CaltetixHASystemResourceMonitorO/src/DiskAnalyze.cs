@@ -177,13 +177,17 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             TimeSpan timeTickTime = timeNowUtc - timeSpanStart;
             TimeSpan timeDifference = System.TimeZoneInfo.Local.GetUtcOffset(timeNow);
             string strTimeDifference = string.Empty;
-            // A "+" is added for zero or positive offsets. Negative hours already format with "-".
-            // For example, an offset of 9 hours gives "+09:00".
-            if(timeDifference.Hours >= 0)
+            // The sign comes from the whole offset, and hours and minutes are written without it.
+            // For example, an offset of 9 hours gives "+09:00", and -3.5 hours gives "-03:30".
+            if(timeDifference >= TimeSpan.Zero)
             {
                 strTimeDifference = "+";
             }
-            strTimeDifference += string.Format("{0:d2}:{1:d2}", timeDifference.Hours, timeDifference.Minutes);
+            else
+            {
+                strTimeDifference = "-";
+            }
+            strTimeDifference += timeDifference.ToString("hh\\:mm");
 
             //分析結果を出力するファイルを取得
             string fileName;
@@ -376,11 +380,11 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             xmlCommon.SetEndElement();
                         }
                     }
-                    // This closes MountList and the resource element that were opened for this
-                    // resource.
-                    xmlCommon.SetEndElement();
-                    xmlCommon.SetEndElement();
                 }
+                // This closes MountList and the resource element that were opened for this
+                // resource, also when its rows cannot be read.
+                xmlCommon.SetEndElement();
+                xmlCommon.SetEndElement();
             }
             xmlCommon.SetEndElement();
             // Close receives the root element name, which matches the element opened first.

@@ -61,15 +61,16 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // Timezone取得
             TimeSpan t = TimeZoneInfo.Local.GetUtcOffset(local);
             timezone = String.Empty;
-            // Negative offsets already carry '-' from the format. Note that a -0:30 offset has
-            // Hours 0 and would get "+".
-            if (t.Hours >= 0)
+            // The sign comes from the whole offset, and hours and minutes are written without it.
+            if (t >= TimeSpan.Zero)
             {
                 timezone = "+";
             }
-            timezone += String.Format("{0:d2}:{1:d2}",
-                            t.Hours,
-                            t.Minutes);
+            else
+            {
+                timezone = "-";
+            }
+            timezone += t.ToString("hh\\:mm");
 
             string cTime = local.ToString("yyyy/MM/dd HH:mm:ss");
             bool isWindows6 = false;

@@ -14,7 +14,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CollectDiskFunction
         ///DefragAnalysisの戻り値：ファイルシステムが未サポート。<br/>
         ///この場合はDefragStatusをtrueとしてディスク情報を返却する。
         ///</summary>
-        private const uint DEFRAG_RESULT_FILESYSTEM_NOT_SUPPORTED = 8;
+        private const uint DEFRAG_RESULT_FILESYSTEM_NOT_SUPPORTED = 2;
 
         ///<summary>
         ///ローカルのドライブ情報を取得する。
@@ -39,8 +39,10 @@ namespace Caltetix.HA.SystemResourceMonitor.CollectDiskFunction
             try
             {
                 //OSからディスク情報を取得する
-                ManagementObjectSearcher wql = new ManagementObjectSearcher(waiEntityName, waiQuery);
-                foreach (ManagementObject mo in wql.Get())
+                using (ManagementObjectSearcher wql = new ManagementObjectSearcher(waiEntityName, waiQuery))
+                using (ManagementObjectCollection volumes = wql.Get())
+                foreach (ManagementObject mo in volumes)
+                using (mo)
                 {
                     PropertyData driveTypeProp = mo.Properties["DriveType"];
                     if (driveTypeProp.Value != null)
@@ -102,7 +104,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CollectDiskFunction
                     {
                         // デフラグ状態取得失敗
                         LogUtilCLP.Trace(String.Format(Resource.ErrorDefragAnalysis, diskInfo["DriveLetter"], defragAnalysisRet));
-                        // Only an unsupported file system (code 8) keeps the volume, and it is
+                        // Only an unsupported file system (code 2) keeps the volume, and it is
                         // marked as not needing defragmentation. Any other failure code drops the
                         // volume from the result.
                         if (defragAnalysisRet != DEFRAG_RESULT_FILESYSTEM_NOT_SUPPORTED)

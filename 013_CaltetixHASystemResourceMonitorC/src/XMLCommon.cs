@@ -166,6 +166,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
         /// </summary>
         public void Close(string rootElementName)
         {
+            bool isNewFile = false;
 
             try
             {
@@ -187,6 +188,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
                 //ファイルがない場合は新規作成
                 if (!new FileInfo(this.xmlFileName).Exists)
                 {
+                    isNewFile = true;
 
                     string buf = stringWriter.ToString();
                     //最上位の要素のstartからドキュメント終端までの文字列を返す
@@ -231,10 +233,10 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
                 {
                     fileStream.Close();
                 }
-                if (new FileInfo(this.xmlFileName).Exists)
+                // Only a file created by this write is deleted; an existing file keeps its earlier
+                // records.
+                if (isNewFile && new FileInfo(this.xmlFileName).Exists)
                 {
-                    // On IOException the file is deleted, which also discards any earlier content
-                    // of an existing file.
                     File.Delete(this.xmlFileName);
                 }
                 throw e;

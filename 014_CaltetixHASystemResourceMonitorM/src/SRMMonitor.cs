@@ -347,7 +347,7 @@ namespace Caltetix.HA.SystemResourceMonitor.MonitorFunction
             xmlCommon.SetElementString("OsName", Common.GetOsName());
             xmlCommon.SetElementString("TickTime", ((ulong)(time.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds).ToString());
             xmlCommon.SetElementString("DateTime", time.ToString("yyyy/MM/dd HH:mm:ss"));
-            xmlCommon.SetElementString("Timezone", (offset.Hours >= 0 ? "+" : "") + string.Format("{0:d2}:{1:d2}", offset.Hours, offset.Minutes));
+            xmlCommon.SetElementString("Timezone", (offset >= TimeSpan.Zero ? "+" : "-") + offset.ToString("hh\\:mm"));
             xmlCommon.SetEndElement();
         }
     }

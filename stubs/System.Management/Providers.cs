@@ -21,7 +21,7 @@ namespace System.Management
         private static extern long sysconf(int name);
 
         private const int SC_CLK_TCK = 2;
-        private const uint DEFRAG_FILESYSTEM_NOT_SUPPORTED = 8;
+        private const uint DEFRAG_FILESYSTEM_NOT_SUPPORTED = 2;
 
         /// <summary>jiffy あたりの 100ns 数</summary>
         private static readonly ulong TicksPerJiffy = 10000000UL / (ulong)sysconf(SC_CLK_TCK);
@@ -50,7 +50,7 @@ namespace System.Management
             return list;
         }
 
-        /// <summary>Win32_Volume.DefragAnalysis のみ。ここにデフラグ分析は無いので 8 (未対応のファイルシステム)。</summary>
+        /// <summary>Win32_Volume.DefragAnalysis のみ。ここにデフラグ分析は無いので 2 (未対応のファイルシステム)。</summary>
         internal static object Invoke(ManagementObject obj, string methodName, object[] args)
         {
             if (String.Equals(obj.ClassName, "Win32_Volume", StringComparison.OrdinalIgnoreCase)

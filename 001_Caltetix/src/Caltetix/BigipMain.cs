@@ -6,6 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Runtime.InteropServices;
 using System.Collections.Specialized;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Threading;
@@ -505,6 +506,7 @@ namespace Caltetix
                 retval = xmllib_enum_value(xmlpath, bufP, ref size);
                 if (retval != CLP_XMLERR_SUCCESS) {
                     Console.WriteLine("Get value failed.[{0}],[{1}]", xmlpath, retval);
+                    Marshal.FreeHGlobal(bufP);
                     xmlValue.Add(xmlpath, "");
                     return EXIT_ABNORMAL;
                 }
@@ -774,7 +776,7 @@ namespace Caltetix
 
                 DateTime keisokuEnd = DateTime.Now;
                 TimeSpan keisoku = keisokuEnd - keisokuStart;
-                sleepTime = (int)keisoku.TotalSeconds * 1000;
+                sleepTime = (int)keisoku.TotalMilliseconds;
 
                 if (sleepTime <= interval && sleepTime >= 0)
                 {
@@ -862,22 +864,23 @@ namespace Caltetix
             }
 
             string[] separator = { "\"" };
-            string[] resultString = targetResult.Split(separator, StringSplitOptions.RemoveEmptyEntries);
+            string[] resultString = targetResult.Split(separator, StringSplitOptions.None);
 
-            //上記separator（"）によって返却される配列の長さが2であるのは返却処理の文字列格式による（27.3%""のような格式）
-            resultString[1] = resultString[1].Trim();
+            //上記separator（"）によって返却される配列の2番目が負荷の値である（"27.3%"のような格式、空もある）
+            resultString[1] = resultString[1].Trim().TrimEnd('%');
             if (string.IsNullOrEmpty(resultString[1])) {
                 resultString[1] = "0";
             }
             for (int i = WEIGHT_RATE; i < resultString[1].Length; ++i) {
-                if (!Char.IsNumber(resultString[1][i]))
+                if (!Char.IsNumber(resultString[1][i]) && resultString[1][i] != '.')
                 {
                     resultString[1] = "0";
                 }
             }
 
             //返却値調整処理---------
-            int resultVal = int.Parse(resultString[1]);
+            decimal load;
+            int resultVal = decimal.TryParse(resultString[1], NumberStyles.Number, CultureInfo.InvariantCulture, out load) ? (int)load : 0;
 
             if (resultVal < 0) {
                 resultVal = 0;
@@ -905,9 +908,9 @@ namespace Caltetix
            X509Certificate certificate, WebRequest request,
            int certificateProblem)
         //Certificateのチェックを行っているコールバックメソッド
-        //System.Netにあらかじめ実装されているが、trueを返すための実装が含まれている
+        //証明書に問題が無い(certificateProblemが0)場合のみ受け入れる
         {
-            return true;
+            return certificateProblem == 0;
         }
     }
 }
