@@ -325,13 +325,13 @@ namespace Caltetix
                 ManagementObject win32Service = new ManagementObject(strWin32Service);
                 //ポリシー名でWMIのServiceをWin32_Service.Name=''で抽出する。
                 //Win32_Serviceのプロパティ一覧取得
-                string pass = win32Service.GetPropertyValue("PathName").ToString();
-                if (pass.Length == 0) {
+                string pathName = win32Service.GetPropertyValue("PathName").ToString();
+                if (pathName.Length == 0) {
                     xmlValue.Add(CONFIG_WEIGHT_PATH, "");
                 }
                 else {
-                    if (pass.IndexOf(CLP_JRA_SVC) >= 0) {
-                        string settingPath = pass.Replace(CLP_JRA_SVC, CLP_LBADMIN_BAT);
+                    if (pathName.IndexOf(CLP_JRA_SVC) >= 0) {
+                        string settingPath = pathName.Replace(CLP_JRA_SVC, CLP_LBADMIN_BAT);
                         if (settingPath.StartsWith("\"")) {
                             settingPath = settingPath.Remove(0, 1);
                         }
