@@ -184,8 +184,6 @@ namespace Caltetix
             BigipMain Bigip = new BigipMain();
 
             try{
-                int retcode = EXIT_NORMAL;
-
                 if (args.Length != LC_ARG_NUM){
                     Console.WriteLine(MSG_NG_MSG, MSG_NUM_ARG);
                     return EXIT_ABNORMAL;
@@ -195,8 +193,7 @@ namespace Caltetix
                     argStr[count] = string.Copy(args[count]);
                 }
 
-                retcode = Bigip.processArgs();
-                return retcode;
+                return Bigip.processArgs();
             }
             catch (Exception){
                 Console.WriteLine(MSG_NG_MSG, MSG_NUM_EX);
