@@ -244,7 +244,7 @@ namespace Caltetix
             }
             node_list[0] = string.Copy(sNodeAddress);
 
-            if (argStr[ARG_NUM_SWITCH].CompareTo(WEI_ARG_STRING) == 0)
+            if (argStr[ARG_NUM_SWITCH].CompareTo(WEI_ARG_STRING) == SAME_NUMBER)
             {
                 retcode = setTargetRatio();
                 if (retcode == EXIT_ABNORMAL){
@@ -253,14 +253,14 @@ namespace Caltetix
 
                 return retcode;
             }
-            else if (argStr[ARG_NUM_SWITCH].CompareTo(HC_ARG_ENABLE) == 0){
+            else if (argStr[ARG_NUM_SWITCH].CompareTo(HC_ARG_ENABLE) == SAME_NUMBER){
                 states[0] = CommonEnabledState.STATE_ENABLED;
                 retcode = setNodeStatus();
                 if (retcode == EXIT_ABNORMAL){
                     Console.WriteLine(MSG_NG_MSG, MSG_NUM_ENABLE);
                 }
             }
-            else if (argStr[ARG_NUM_SWITCH].CompareTo(HC_ARG_DISABLE) == 0)
+            else if (argStr[ARG_NUM_SWITCH].CompareTo(HC_ARG_DISABLE) == SAME_NUMBER)
             {
                 //nodeDisable 
                 states[0] = CommonEnabledState.STATE_DISABLED;
@@ -531,7 +531,7 @@ namespace Caltetix
                         wkValue = new StringBuilder(size);
                         retval = xmllib_get_value(serverPath, 0, wkValue, ref size);
                         if (retval == CLP_XMLERR_SUCCESS) {
-                            if (hostName.CompareTo(wkValue.ToString()) == 0) {
+                            if (hostName.CompareTo(wkValue.ToString()) == SAME_NUMBER) {
                                 //自ホストのホスト名と合致
                                 ipPath = String.Format(CONFIG_NODEADDR_IP, nodelist[i]);
                                 size = 0;
