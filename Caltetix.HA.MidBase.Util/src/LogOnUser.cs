@@ -12,7 +12,7 @@ namespace Caltetix.HA.MidBase.Util
 	{
 		private static WindowsPrincipal princ = null ;
 
-		private static void Inti()
+		private static void Init()
 		{
 			if(princ == null)
 			{
@@ -26,7 +26,7 @@ namespace Caltetix.HA.MidBase.Util
 
 		public static string GetLogOnUserName()
 		{
-			// This reads the environment rather than princ, so it needs no Inti call.
+			// This reads the environment rather than princ, so it needs no Init call.
 			string username = System.Environment.UserName;
 			return username;
 		}
@@ -34,55 +34,55 @@ namespace Caltetix.HA.MidBase.Util
 
 		public static bool IsAdministrator()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.Administrator);
 		}
 
 		public static bool IsUser()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.User);
 		}
 
 		public static bool IsGuest()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.Guest);
 		}
 
 		public static bool IsPowerUser()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.PowerUser);
 		}
 
 		public static bool IsAccountOperator()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.AccountOperator);
 		}
 
 		public static bool IsSystemOperator()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.SystemOperator);
 		}
 
 		public static bool IsPrintOperator()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.PrintOperator);
 		}
 
 		public static bool IsBackupOperator()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.BackupOperator);
 		}
 
 		public static bool IsReplicator()
 		{
-			Inti();
+			Init();
 			return princ.IsInRole(WindowsBuiltInRole.Replicator);
 		}
 	}
