@@ -27,8 +27,7 @@ namespace Caltetix.HA.MidBase.Util
 		public static string GetLogOnUserName()
 		{
 			// This reads the environment rather than princ, so it needs no Init call.
-			string username = System.Environment.UserName;
-			return username;
+			return System.Environment.UserName;
 		}
 
 
