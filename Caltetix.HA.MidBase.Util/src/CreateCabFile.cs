@@ -17,7 +17,7 @@ namespace Caltetix.HA.MidBase.Util
 		EventWaitHandle createCabExecWaitHandle = null;
 		EventWaitHandle createCabThreadWaitHandle = null;
 
-		private delegate void CreateCabWorkerDelegate(string cabFolderName, string cabFileName);
+		private delegate void CreateCabWorkerDelegate(string fileName, string cabFileName);
 
 		//cab形式に圧縮するメソッド
 		/// <summary>
@@ -40,7 +40,7 @@ namespace Caltetix.HA.MidBase.Util
 			// The idle timer restarts on every pass where CabUtil is not IDLE, so with the default
 			// 60 and 1-second polls the job is aborted only after about 60 straight idle seconds
 			// without completion.
-			DateTime nextLiveTime = DateTime.Now;
+			DateTime lastLiveTime = DateTime.Now;
 			while (true)
 			{
 				if( isCompleted)
@@ -51,7 +51,7 @@ namespace Caltetix.HA.MidBase.Util
 				{
 					DateTime now = DateTime.Now;
 					//cab圧縮対象ファイルが増えずにingファイルが1分以上生成されない場合
-					if ((now - nextLiveTime).TotalSeconds >= Caltetix.HA.MidBase.Util.Properties.Settings.Default.CabCheckInterval)
+					if ((now - lastLiveTime).TotalSeconds >= Caltetix.HA.MidBase.Util.Properties.Settings.Default.CabCheckInterval)
 					{
 						//強制ストップする
 						CancelCreateCab();
@@ -64,7 +64,7 @@ namespace Caltetix.HA.MidBase.Util
 				}
 				else
 				{
-					nextLiveTime = DateTime.Now;
+					lastLiveTime = DateTime.Now;
 				}
 
 				Thread.Sleep(1 * 1000);
