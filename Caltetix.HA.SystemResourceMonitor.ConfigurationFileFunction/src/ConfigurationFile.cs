@@ -301,11 +301,11 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFileFunction
         /// </summary>
         private static HaSrmAnalyze ReadMonitor(string type, string name, HaSrmSetting setting)
         {
-            string parameters = string.Format(CONFIG_PARAMETERS, type, name);
+            string parametersPath = string.Format(CONFIG_PARAMETERS, type, name);
             Dictionary<string, Analyze> analyze = new Dictionary<string, Analyze>();
             foreach (KeyValuePair<string, string[]> keys in AnalyzeKeys)
             {
-                string categoryPath = parameters + "/" + keys.Key;
+                string categoryPath = parametersPath + "/" + keys.Key;
                 Values values = ReadValues(categoryPath, keys.Value, setting.GetValue(keys.Key), setting.GetScopes(keys.Key));
 
                 // 設定されていないアクションは持たない
