@@ -56,8 +56,7 @@ namespace Caltetix.HA.MidBase.Core
         {
           continue;
         }
-        var tables = Configuration.GetTableFromAssembly(assembly);
-        foreach (var table in tables)
+        foreach (var table in Configuration.GetTableFromAssembly(assembly))
         {
           // The key is the short type name without its namespace. Two table types with the same
           // name in different namespaces or assemblies therefore share one bucket, and the first
@@ -78,8 +77,7 @@ namespace Caltetix.HA.MidBase.Core
     {
       string dir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
       // The search covers the top folder only; subfolders are not included.
-      string[] files = Directory.GetFiles(dir, "*.dll");
-      return files;
+      return Directory.GetFiles(dir, "*.dll");
     }
 
     /// <summary>
