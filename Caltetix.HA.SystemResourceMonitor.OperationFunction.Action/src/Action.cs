@@ -962,8 +962,8 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 									}
 
 									//Free space Notice
-									notice_check_size = ulong.Parse(optValue.GetParameter("SIZE", "NOTICE_CHECK")) * 1024 * 1024;
-									warning_check_size = ulong.Parse(optValue.GetParameter("SIZE", "WARNING_CHECK")) * 1024 * 1024;
+									notice_check_size = ulong.Parse(optValue.GetParameter("SIZE", "NOTICE_CHECK")) * Common.Unit * Common.Unit;
+									warning_check_size = ulong.Parse(optValue.GetParameter("SIZE", "WARNING_CHECK")) * Common.Unit * Common.Unit;
 									break;
 								}
 							}
@@ -971,7 +971,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 						// ErrorFlag is a bit mask: 1 is rate notice, 2 is rate warning, 4 is
 						// free-space notice and 8 is free-space warning. Each bit raises its own
 						// event, but only when it is set now and was clear before.
-						if((capacityInfo.DiskCapacity.OldErrorFlag & 1) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & 1) == 1){
+						if((capacityInfo.DiskCapacity.OldErrorFlag & Common.UsedRateNotice) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & Common.UsedRateNotice) == Common.UsedRateNotice){
 							//Used rate Notice
 							errFlag = true;
 							ActionInfo eventInfo = new ActionInfo();
@@ -1000,7 +1000,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SRAErrType = "used rate";
 							ActionRunEvent(eventInfo, analyzeConfig);
 						}
-						if((capacityInfo.DiskCapacity.OldErrorFlag & 2) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & 2) == 2) {
+						if((capacityInfo.DiskCapacity.OldErrorFlag & Common.UsedRateWarning) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & Common.UsedRateWarning) == Common.UsedRateWarning) {
 							//Used rate Warning
 							errFlag = true;
 							ActionInfo eventInfo = new ActionInfo();
@@ -1031,7 +1031,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SRAErrType = "used rate";
 							ActionRunEvent(eventInfo, analyzeConfig);
 						}
-						if((capacityInfo.DiskCapacity.OldErrorFlag & 4) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & 4) == 4) {
+						if((capacityInfo.DiskCapacity.OldErrorFlag & Common.FreeSizeNotice) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & Common.FreeSizeNotice) == Common.FreeSizeNotice) {
 							//Free space Notice
 							errFlag = true;
 							ActionInfo eventInfo = new ActionInfo();
@@ -1062,7 +1062,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction {
 							eventInfo.SRAErrType = "free space";
 							ActionRunEvent(eventInfo, analyzeConfig);
 						}
-						if((capacityInfo.DiskCapacity.OldErrorFlag & 8) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & 8) == 8) {
+						if((capacityInfo.DiskCapacity.OldErrorFlag & Common.FreeSizeWarning) == 0 && (capacityInfo.DiskCapacity.ErrorFlag & Common.FreeSizeWarning) == Common.FreeSizeWarning) {
 							//Free size Warning
 							errFlag = true;
 							ActionInfo eventInfo = new ActionInfo();
