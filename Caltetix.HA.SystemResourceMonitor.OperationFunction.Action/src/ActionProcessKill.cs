@@ -158,9 +158,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             // The process has exited, so a process found now with the saved PID
                             // and start time means the stop failed. Any other result counts as
                             // stopped.
-                            bool result = IsActiveProcess(backuped_pid, pStartTime);
-
-                            if (!result)
+                            if (!IsActiveProcess(backuped_pid, pStartTime))
                             {
                                 // The process has been stopped.
                                 LogUtilCLP.Warn(String.Format(Resource.StoppingProcess,

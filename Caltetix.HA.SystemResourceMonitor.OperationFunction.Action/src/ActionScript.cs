@@ -83,8 +83,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
             // Script is executed in the thread
             ActionScriptRun actRun = new ActionScriptRun(scriptName, argument);
-            ThreadStart th = new ThreadStart(actRun.ScriptRun);
-            Thread thr = new Thread(th);
+            Thread thr = new Thread(new ThreadStart(actRun.ScriptRun));
             // The script thread is a background thread, so it does not keep the monitor process
             // alive at shutdown, and Execute returns without waiting for it.
             thr.IsBackground = true;
