@@ -25,8 +25,8 @@ namespace Caltetix.HA.SystemResourceMonitor.CollectDiskFunction
         {
             LogUtilCLP.Trace(String.Format(Resource.MethodStart, "GetDiskInfo"));
 
-            const string waiEntityName = "\\\\.\\root\\cimv2";
-            const string waiQuery = "SELECT * FROM Win32_Volume";
+            const string wmiScope = "\\\\.\\root\\cimv2";
+            const string wmiQuery = "SELECT * FROM Win32_Volume";
             
             // Slot 1 receives the DefragAnalysis output object that InvokeMethod writes back; slot
             // 0 is unused here. The same array is reused for every volume, so a later volume may
@@ -39,8 +39,8 @@ namespace Caltetix.HA.SystemResourceMonitor.CollectDiskFunction
             try
             {
                 //OSからディスク情報を取得する
-                using (ManagementObjectSearcher wql = new ManagementObjectSearcher(waiEntityName, waiQuery))
-                using (ManagementObjectCollection volumes = wql.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(wmiScope, wmiQuery))
+                using (ManagementObjectCollection volumes = searcher.Get())
                 foreach (ManagementObject mo in volumes)
                 using (mo)
                 {
