@@ -185,7 +185,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			try
 			{
 				//すでに存在していた場合処理を終了
-				if (isBackGround.ContainsKey(monname))
+				if (backGroundDict.ContainsKey(monname))
 				{
 					// A duplicate monitor name keeps its first resource name and state, and the
 					// call still reports success.
@@ -194,7 +194,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 
 				BackgroundInfo info = new BackgroundInfo(rsctype, true);
 
-				isBackGround.Add(monname, info);
+				backGroundDict.Add(monname, info);
 				return true;
 			}
 			catch (Exception ex)
@@ -212,7 +212,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 		{
 			// Returns the live static dictionary, not a copy. Changes made by the caller affect
 			// every lookup in this class.
-			return isBackGround;
+			return backGroundDict;
 		}
 
 		/// <summary>
@@ -225,9 +225,9 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			bool ret = false;
 			try
 			{
-				if (isBackGround.ContainsKey(monname))
+				if (backGroundDict.ContainsKey(monname))
 				{
-					isBackGround[monname].SetIsBackGround(false);
+					backGroundDict[monname].SetIsBackGround(false);
 					LogUtilCLP.Trace("BackGround Off (" + monname + ")");
 					ret = true;
 				}
@@ -250,9 +250,9 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			bool ret = false;
 			try
 			{
-				if (isBackGround.ContainsKey(monname))
+				if (backGroundDict.ContainsKey(monname))
 				{
-					isBackGround[monname].SetIsBackGround(true);
+					backGroundDict[monname].SetIsBackGround(true);
 					LogUtilCLP.Trace("BackGround On (" + monname + ")");
 					ret = true;
 				}
@@ -275,9 +275,9 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			bool ret = true;
 			try
 			{
-				if (isBackGround.ContainsKey(monname))
+				if (backGroundDict.ContainsKey(monname))
 				{
-					ret = isBackGround[monname].isBackGround;
+					ret = backGroundDict[monname].isBackGround;
 				}
 			}
 			catch (Exception ex)
@@ -297,11 +297,11 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			// Returns the state of the first monitor found with this resource name. Dictionary key
 			// order is not defined, so when several monitors share a resource the answer may come
 			// from any of them.
-			foreach (string name in isBackGround.Keys)
+			foreach (string name in backGroundDict.Keys)
 			{
-				if (isBackGround[name].RscType.Equals(rsctype))
+				if (backGroundDict[name].RscType.Equals(rsctype))
 				{
-					return isBackGround[name].isBackGround;
+					return backGroundDict[name].isBackGround;
 				}
 			}
 			// No match counts as background.
@@ -316,12 +316,12 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 		/// <returns>true:バックグランドである false: バックグランドでない</returns>
 		public static bool IsBackGroundByRscType(string rsctype,ref string monname)
 		{
-			foreach (string name in isBackGround.Keys)
+			foreach (string name in backGroundDict.Keys)
 			{
-				if (isBackGround[name].RscType.Equals(rsctype))
+				if (backGroundDict[name].RscType.Equals(rsctype))
 				{
 					monname = name;
-					return isBackGround[name].isBackGround;
+					return backGroundDict[name].isBackGround;
 				}
 			}
 			monname = "";
@@ -334,9 +334,9 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 		/// <returns>true:すべてバックグランドである false: バックグランドでないものがある</returns>
 		public static bool IsBackGroundAll()
 		{
-			foreach (string name in isBackGround.Keys)
+			foreach (string name in backGroundDict.Keys)
 			{
-				if (!isBackGround[name].isBackGround)
+				if (!backGroundDict[name].isBackGround)
 				{
 					return false;
 				}
@@ -357,7 +357,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			{
 				// An unknown monitor name throws KeyNotFoundException here. The exception is
 				// logged and an empty string is returned.
-				ret = isBackGround[monname].RscType;
+				ret = backGroundDict[monname].RscType;
 			}
 			catch (Exception ex)
 			{
@@ -383,7 +383,7 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 		/// バックグランド情報格納ディクショナリです。
 		/// Keyがモニタ名、ValueがBackgroundInfoです。
 		/// </summary>
-		static Dictionary<string, BackgroundInfo> isBackGround = new Dictionary<string, BackgroundInfo>();
+		static Dictionary<string, BackgroundInfo> backGroundDict = new Dictionary<string, BackgroundInfo>();
 
 	}
 }
