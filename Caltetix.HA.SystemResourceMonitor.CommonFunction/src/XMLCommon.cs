@@ -275,9 +275,9 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
                 //対象ファイル名.yyyyMMddHHmmssに変更
                 DateTime timeBuf = System.DateTime.Now;
                 // The 14-digit invariant-culture suffix makes the rolled names sort by time.
-                string fileName = timeBuf.ToString("yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo);
+                string dateSuffix = timeBuf.ToString("yyyyMMddHHmmss", DateTimeFormatInfo.InvariantInfo);
 
-                File.Move(name, name + "." + fileName);
+                File.Move(name, name + "." + dateSuffix);
 
                 // 残世代数を超えた場合のみ古いファイルから順に、残す世代数分残してそれ以外を削除
 
