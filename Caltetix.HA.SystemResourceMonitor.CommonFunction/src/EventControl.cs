@@ -179,22 +179,21 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 			List<string> errorDeleteFileNames = new List<string>();
 			foreach (string filename in EventControlFileName.Values)
 			{
-				string tmp = filename;
 				try
 				{
 					//Unknownの時は何もしない
-					if (tmp == "")
+					if (filename == "")
 					{
 						continue;
 					}
 
                     //stop/startはファイル名の一部を取得する。
-					if (tmp == EventControlFileName[EventControlType.Start]
-						   || tmp == EventControlFileName[EventControlType.Stop])
+					if (filename == EventControlFileName[EventControlType.Start]
+						   || filename == EventControlFileName[EventControlType.Stop])
 					{
 						// GetFiles returns full paths. Path.Combine with a rooted second argument
 						// returns that path unchanged.
-						List<string> monDeleteFileNames = new List<string>(Directory.GetFiles(EventControlPath, tmp + "@*"));
+						List<string> monDeleteFileNames = new List<string>(Directory.GetFiles(EventControlPath, filename + "@*"));
 						foreach (string monfilename in monDeleteFileNames)
 						{
 							try
@@ -209,14 +208,14 @@ namespace Caltetix.HA.SystemResourceMonitor.CommonFunction
 					}
 					else
 					{
-						File.Delete(Path.Combine(EventControlPath, tmp));
+						File.Delete(Path.Combine(EventControlPath, filename));
 					}
 				}
 				catch (Exception)
 				{
 					// A failure in listing or deleting is recorded and the loop continues, so
 					// every marker is attempted.
-					errorDeleteFileNames.Add(tmp);
+					errorDeleteFileNames.Add(filename);
 				}
 			}
 
