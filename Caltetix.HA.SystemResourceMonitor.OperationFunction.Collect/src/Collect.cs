@@ -300,10 +300,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 ulong cSysTime = 0;
 
                 // ハンドル数及びシステム時間を取得する
-                PerfProcProcess info2 = daoPerfProcProcess.Read(cTime, info.ProcessId);
+                PerfProcProcess perfInfo = daoPerfProcProcess.Read(cTime, info.ProcessId);
                 // 更新対象のプロセスの性能データを収集完了している場合、
                 // TIME情報を更新する。
-                if (info2 != null)
+                if (perfInfo != null)
                 {
                     // The key includes caption and creation date, so a reused process id is not
                     // matched with a different process's old times.
@@ -311,12 +311,12 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
                     if(cpuTimeInfo != null)
                     {
-                        cNowTime = info2.PercentPrivilegedTime + info2.PercentUserTime;
+                        cNowTime = perfInfo.PercentPrivilegedTime + perfInfo.PercentUserTime;
                         cBeforeTime = cpuTimeInfo.PercentPrivilegedTime + cpuTimeInfo.PercentUserTime;
                         // ulong subtraction: a current timestamp below the stored one wraps around
                         // rather than going negative, so the check below only catches equal
                         // timestamps.
-                        cSysTime = info2.Timestamp_Sys100NS - cpuTimeInfo.Timestamp_Sys100NS;
+                        cSysTime = perfInfo.Timestamp_Sys100NS - cpuTimeInfo.Timestamp_Sys100NS;
 
                         if (cSysTime > 0)
                         {
@@ -348,9 +348,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             info.CPUUtilization = 0;
                         }
                         cpuTimeInfo.CPUUtilization = info.CPUUtilization;
-                        cpuTimeInfo.PercentPrivilegedTime = info2.PercentPrivilegedTime;
-                        cpuTimeInfo.PercentUserTime = info2.PercentUserTime;
-                        cpuTimeInfo.Timestamp_Sys100NS = info2.Timestamp_Sys100NS;
+                        cpuTimeInfo.PercentPrivilegedTime = perfInfo.PercentPrivilegedTime;
+                        cpuTimeInfo.PercentUserTime = perfInfo.PercentUserTime;
+                        cpuTimeInfo.Timestamp_Sys100NS = perfInfo.Timestamp_Sys100NS;
                         daoProcessCpuTimeInfo.Update(cpuTimeInfo);
                     }
                     else
@@ -364,9 +364,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                         newInfo.ProcessFullName = info.ProcessFullName;
                         newInfo.CreationDate = info.CreationDate;
                         newInfo.CPUUtilization = 0;
-                        newInfo.PercentPrivilegedTime = info2.PercentPrivilegedTime;
-                        newInfo.PercentUserTime = info2.PercentUserTime;
-                        newInfo.Timestamp_Sys100NS = info2.Timestamp_Sys100NS;
+                        newInfo.PercentPrivilegedTime = perfInfo.PercentPrivilegedTime;
+                        newInfo.PercentUserTime = perfInfo.PercentUserTime;
+                        newInfo.Timestamp_Sys100NS = perfInfo.Timestamp_Sys100NS;
                         daoProcessCpuTimeInfo.Create(newInfo);
                     }
                 }
@@ -421,10 +421,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // stale times are not reused.
             foreach (ProcessCpuTimeInfo info in daoProcessCpuTimeInfo.Enumerate())
             {
-                Process info2 = daoProcess.Read(info.ProcessId,
+                Process process = daoProcess.Read(info.ProcessId,
                                       info.Caption,
                                       info.CreationDate);
-                if (info2 == null)
+                if (process == null)
                 {
                     daoProcessCpuTimeInfo.Delete(info);
                 }
@@ -433,19 +433,19 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
             #region //システムのCPU使用率と無応答状態の更新
             daoOSystem = new Dao.OSystem();
-            OSystem info3 = daoOSystem.Read(cTime);
-            if (info3 == null)
+            OSystem osInfo = daoOSystem.Read(cTime);
+            if (osInfo == null)
             {
                 LogUtilCLP.Trace(Resource.NotSystemData);
             }
             else
             {
-                info3.OSName = info3.Caption + info3.CSDVersion;
-                info3.MemoryCurrentSize = info3.TotalVisibleMemorySize - info3.FreePhysicalMemory;
-                info3.SwapCurrentSize = info3.SizeStoredInPagingFiles - info3.FreeSpaceInPagingFiles;
+                osInfo.OSName = osInfo.Caption + osInfo.CSDVersion;
+                osInfo.MemoryCurrentSize = osInfo.TotalVisibleMemorySize - osInfo.FreePhysicalMemory;
+                osInfo.SwapCurrentSize = osInfo.SizeStoredInPagingFiles - osInfo.FreeSpaceInPagingFiles;
                 daoPerfOSProcessor = new Dao.PerfOSProcessor();
-                info3.CPUUtilization = 0;
-                info3.CPUCount = 0;   // V3.0.0(ZD022-006)
+                osInfo.CPUUtilization = 0;
+                osInfo.CPUCount = 0;   // V3.0.0(ZD022-006)
                 daoSystemCpuTimeInfo = new Dao.SystemCpuTimeInfo();
 
                 ulong cNowTime = 0;
@@ -455,11 +455,11 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 bool isReadPerf = false;
                 bool isReadPerfTotal = false;
 
-                SystemCpuTimeInfo info4 = new SystemCpuTimeInfo();
-                info4.CPUUtilization = 0;
-                info4.PercentPrivilegedTime = 0;
-                info4.PercentUserTime = 0;
-                info4.Timestamp_Sys100NS = 0;
+                SystemCpuTimeInfo sysCpuTimeInfo = new SystemCpuTimeInfo();
+                sysCpuTimeInfo.CPUUtilization = 0;
+                sysCpuTimeInfo.PercentPrivilegedTime = 0;
+                sysCpuTimeInfo.PercentUserTime = 0;
+                sysCpuTimeInfo.Timestamp_Sys100NS = 0;
 
                 // Holds at most one row, because the table is truncated and rewritten below. The
                 // last row read wins.
@@ -467,10 +467,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 {
                     isRead = true;
 
-                    info4.CPUUtilization = store.CPUUtilization;
-                    info4.PercentPrivilegedTime = store.PercentPrivilegedTime;
-                    info4.PercentUserTime = store.PercentUserTime;
-                    info4.Timestamp_Sys100NS = store.Timestamp_Sys100NS;
+                    sysCpuTimeInfo.CPUUtilization = store.CPUUtilization;
+                    sysCpuTimeInfo.PercentPrivilegedTime = store.PercentPrivilegedTime;
+                    sysCpuTimeInfo.PercentUserTime = store.PercentUserTime;
+                    sysCpuTimeInfo.Timestamp_Sys100NS = store.Timestamp_Sys100NS;
 
                     cBeforeTime = store.PercentPrivilegedTime + store.PercentUserTime;
                 }
@@ -486,16 +486,16 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             cNowTime = perf.PercentPrivilegedTime + perf.PercentUserTime;
                             // The delta is unsigned, so a stored timestamp newer than the current
                             // one wraps to a huge value instead of failing the check.
-                            cSysTime = perf.Timestamp_Sys100NS - info4.Timestamp_Sys100NS;
+                            cSysTime = perf.Timestamp_Sys100NS - sysCpuTimeInfo.Timestamp_Sys100NS;
                             if (cSysTime > 0)
                             {
                                 // Uses the _Total instance only and does not divide by CPU count.
                                 // Values above 100 are capped when copied into the system row
                                 // below.
-                                info4.CPUUtilization = (uint)((cNowTime - cBeforeTime) * 100 / cSysTime);
-                                info4.PercentPrivilegedTime = perf.PercentPrivilegedTime;
-                                info4.PercentUserTime = perf.PercentUserTime;
-                                info4.Timestamp_Sys100NS = perf.Timestamp_Sys100NS;
+                                sysCpuTimeInfo.CPUUtilization = (uint)((cNowTime - cBeforeTime) * 100 / cSysTime);
+                                sysCpuTimeInfo.PercentPrivilegedTime = perf.PercentPrivilegedTime;
+                                sysCpuTimeInfo.PercentUserTime = perf.PercentUserTime;
+                                sysCpuTimeInfo.Timestamp_Sys100NS = perf.Timestamp_Sys100NS;
                             }
                             else
                             {
@@ -506,32 +506,32 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                         else
                         {
                             // First system sample: only store the baseline and report 0.
-                            info4.CPUUtilization = 0;
-                            info4.PercentPrivilegedTime = perf.PercentPrivilegedTime;
-                            info4.PercentUserTime = perf.PercentUserTime;
-                            info4.Timestamp_Sys100NS = perf.Timestamp_Sys100NS;
+                            sysCpuTimeInfo.CPUUtilization = 0;
+                            sysCpuTimeInfo.PercentPrivilegedTime = perf.PercentPrivilegedTime;
+                            sysCpuTimeInfo.PercentUserTime = perf.PercentUserTime;
+                            sysCpuTimeInfo.Timestamp_Sys100NS = perf.Timestamp_Sys100NS;
                             LogUtilCLP.Trace(Resource.NotLastSysCpuTime);
                         }
                     }
                     else if (!perf.Name.Contains("_Total"))   // V3.0.0(ZD022-006)
                     {
                         //_Total以外のカウント
-                        info3.CPUCount++;
+                        osInfo.CPUCount++;
                     }
                 }
 
-                if (info4.CPUUtilization > 100)
+                if (sysCpuTimeInfo.CPUUtilization > 100)
                 {
-                    info3.CPUUtilization = 100;
+                    osInfo.CPUUtilization = 100;
                 }
                 else
                 {
-                    info3.CPUUtilization = info4.CPUUtilization;
+                    osInfo.CPUUtilization = sysCpuTimeInfo.CPUUtilization;
                 }
                 // Replaces the baseline with this run's values, or with the old values when the
                 // timestamps did not advance.
                 daoSystemCpuTimeInfo.Truncate();
-                daoSystemCpuTimeInfo.Create(info4);
+                daoSystemCpuTimeInfo.Create(sysCpuTimeInfo);
 
                 // isReadPerfTotal implies isReadPerf, so the first branch covers no processor data
                 // at all and the second covers per-CPU data without a _Total row.
@@ -545,20 +545,20 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 }
 
                 daoPerfOSSystem = new Dao.PerfOSSystem();
-                PerfOSSystem info5 = daoPerfOSSystem.Read(cTime);
-                if (info5 == null)
+                PerfOSSystem perfOSSystem = daoPerfOSSystem.Read(cTime);
+                if (perfOSSystem == null)
                 {
                     LogUtilCLP.Trace(Resource.NotPerfOSSystem);
-                    info3.ThreadCurrentCount = 0;
+                    osInfo.ThreadCurrentCount = 0;
                 }
                 else
                 {
-                    info3.ThreadCurrentCount = info5.Threads;
+                    osInfo.ThreadCurrentCount = perfOSSystem.Threads;
                 }
-                info3.FileCurrentCount = cHandlecount;
+                osInfo.FileCurrentCount = cHandlecount;
                 // Seconds since the Unix epoch in UTC, truncated. This is the same value passed as
                 // tick to the native call.
-                info3.TickTime = ((ulong)nowticktime.TotalSeconds).ToString();
+                osInfo.TickTime = ((ulong)nowticktime.TotalSeconds).ToString();
 
                 // The native component is called only in the foreground. Exceptions are traced and
                 // do not stop the OSystem update below.
@@ -567,9 +567,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     try{
                         clprdcomuReturnFlag = rdcomu_trans(
                             (long)nowticktime.TotalSeconds,
-                            info3.CPUUtilization,
-                            info3.FreePhysicalMemory,
-                            info3.TotalVisibleMemorySize);
+                            osInfo.CPUUtilization,
+                            osInfo.FreePhysicalMemory,
+                            osInfo.TotalVisibleMemorySize);
 
                         // Only logs when the return code changes, to avoid tracing the same
                         // failure every cycle.
@@ -577,9 +577,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             if( clprdcomuReturnFlag != 0 ){
                                 LogUtilCLP.Trace("rdcomu_trans failed. return = " + clprdcomuReturnFlag.ToString());
                                 LogUtilCLP.Trace(" + tick      = " + ((ulong)nowticktime.TotalSeconds).ToString() );
-                                LogUtilCLP.Trace(" + cpu_util  = " + info3.CPUUtilization.ToString() );
-                                LogUtilCLP.Trace(" + mem_total = " + info3.TotalVisibleMemorySize.ToString() );
-                                LogUtilCLP.Trace(" + mem_free  = " + info3.FreePhysicalMemory.ToString() );
+                                LogUtilCLP.Trace(" + cpu_util  = " + osInfo.CPUUtilization.ToString() );
+                                LogUtilCLP.Trace(" + mem_total = " + osInfo.TotalVisibleMemorySize.ToString() );
+                                LogUtilCLP.Trace(" + mem_free  = " + osInfo.FreePhysicalMemory.ToString() );
                             }else{
                                 LogUtilCLP.Trace("rdcomu_trans success.");
                             }
@@ -588,7 +588,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                         LogUtilCLP.Trace("rdcomu_trans Exception. " + e.ToString() );
                     }
                 }
-                daoOSystem.Update(info3);
+                daoOSystem.Update(osInfo);
             }
             #endregion
         }
