@@ -59,10 +59,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             nowticktime = utc - dtbase;
 
             // Timezone取得
-            TimeSpan t = TimeZoneInfo.Local.GetUtcOffset(local);
+            TimeSpan utcOffset = TimeZoneInfo.Local.GetUtcOffset(local);
             timezone = String.Empty;
             // The sign comes from the whole offset, and hours and minutes are written without it.
-            if (t >= TimeSpan.Zero)
+            if (utcOffset >= TimeSpan.Zero)
             {
                 timezone = "+";
             }
@@ -70,7 +70,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             {
                 timezone = "-";
             }
-            timezone += t.ToString("hh\\:mm");
+            timezone += utcOffset.ToString("hh\\:mm");
 
             string cTime = local.ToString("yyyy/MM/dd HH:mm:ss");
             bool isWindows6 = false;
