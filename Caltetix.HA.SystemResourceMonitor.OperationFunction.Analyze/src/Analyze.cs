@@ -200,7 +200,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
         /// </summary>
         private void AnalyzeInit()
         {
-            #region config1
+            #region 共通設定
             outputPath = ConfigurationFile.HaSrmConfig.GetValue("OUTPUT_DATA_FILE_PATH");
             LogUtilCLP.Trace(string.Format(Resource.DisplaySgParam, "OUTPUT_DATA_FILE_PATH", outputPath));
             // MONITOR_INTERVAL must parse as an unsigned integer; an empty or negative value
@@ -220,7 +220,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
         /// </summary>
         private void AnalyzeSystemInit(HaSrmAnalyze haSrmAnalyze)
         {
-            #region config2
+            #region システムリソース設定
             sgSystemLimitCheck = haSrmAnalyze.GetValue("SYSTEM_LIMIT").GetValue("SYSTEM_LIMIT_CHECK");
             sgSysCpuCheckRate = uint.Parse(haSrmAnalyze.GetValue("SYSTEM_LIMIT").GetValue("SYS_CPU_CHECK_RATE"));
             sgSysCpuCheckTime = uint.Parse(haSrmAnalyze.GetValue("SYSTEM_LIMIT").GetValue("SYS_CPU_CHECK_TIME"));
@@ -260,7 +260,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
         /// </summary>
         private void AnalyzeProcessInit(HaSrmAnalyze haSrmAnalyze)
         {
-            #region config3
+            #region プロセスリソース設定
             sgMemoryLeakCheck = haSrmAnalyze.GetValue("MEMORY_LEAK").GetValue("MEMORY_LEAK_CHECK");
             sgMemoryLeakCheckCount = uint.Parse(haSrmAnalyze.GetValue("MEMORY_LEAK").GetValue("MEMORY_LEAK_CHECK_COUNT"));
             sgMemoryLeakCheckRate = uint.Parse(haSrmAnalyze.GetValue("MEMORY_LEAK").GetValue("MEMORY_LEAK_CHECK_RATE"));
