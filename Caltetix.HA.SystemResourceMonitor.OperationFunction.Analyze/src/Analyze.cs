@@ -913,13 +913,13 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             string creationDate;
 
             // タイムゾーン（例:+09:00）を取得
-            DateTime dt1 = DateTime.Now;      // ローカルの時刻 （時刻の表現にあるKind.Localになる）
-            DateTime dt2 = DateTime.UtcNow;   // UTC の時刻    （時刻の表現にあるKind.Utcになる）
+            DateTime now = DateTime.Now;      // ローカルの時刻 （時刻の表現にあるKind.Localになる）
+            DateTime utcNow = DateTime.UtcNow;   // UTC の時刻    （時刻の表現にあるKind.Utcになる）
             // The epoch value is built without a Kind, and subtracting it from UtcNow gives
             // seconds since 1970 in UTC.
-            DateTime dt3 = new DateTime(1970, 1, 1, 0, 0, 0);          // エポック秒の元になる時刻
-            TimeSpan ts = dt2 - dt3;          // UTCでのエポック秒
-            TimeSpan ot = System.TimeZoneInfo.Local.GetUtcOffset(dt1);   // ローカルのUTCに対するオフセット時間
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0);          // エポック秒の元になる時刻
+            TimeSpan ts = utcNow - epoch;          // UTCでのエポック秒
+            TimeSpan ot = System.TimeZoneInfo.Local.GetUtcOffset(now);   // ローカルのUTCに対するオフセット時間
 
             // Timezoneエレメントの設定値を作成
             string strTimezone = string.Empty;
@@ -936,7 +936,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             strTimezone += ot.ToString("hh\\:mm");
 
             // 出力先ファイルパスを決定
-            string outputpath;
+            string outputFilePath;
             // When the configured folder is missing, output falls back to a data folder under the
             // install path, created if needed.
             if (!Directory.Exists(outputPath))
@@ -948,15 +948,15 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 {
                     Directory.CreateDirectory(dataDirPath);
                 }
-                outputpath = Path.Combine(dataDirPath, analyzeOutputFile);
+                outputFilePath = Path.Combine(dataDirPath, analyzeOutputFile);
             }
             else
             {
-                outputpath = Path.Combine(outputPath, analyzeOutputFile);
+                outputFilePath = Path.Combine(outputPath, analyzeOutputFile);
             }
             // ANALYZE_FILE_SIZE and ANALYZE_FILE_NUM must parse as integers; they are passed to
             // the rotating writer.
-            XMLCommon xmlCommon = new XMLCommon(outputpath, XMLMode.Write, int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_SIZE")), int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_NUM")), true, false);
+            XMLCommon xmlCommon = new XMLCommon(outputFilePath, XMLMode.Write, int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_SIZE")), int.Parse(ConfigurationFile.HaSrmConfig.GetValue("ANALYZE_FILE_NUM")), true, false);
             xmlCommon.SetStartElement("hasrm_analyze_list");
                 xmlCommon.SetStartElement("Analyze");
                     xmlCommon.SetStartElement("Header");
@@ -964,7 +964,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                         xmlCommon.SetElementString("HostName", HostName);
                         xmlCommon.SetElementString("OsName", OsName);
                         xmlCommon.SetElementString("TickTime", ((ulong)ts.TotalSeconds).ToString());
-                        xmlCommon.SetElementString("DateTime", dt1.ToString("yyyy/MM/dd HH:mm:ss"));
+                        xmlCommon.SetElementString("DateTime", now.ToString("yyyy/MM/dd HH:mm:ss"));
                         xmlCommon.SetElementString("Timezone", strTimezone);
                     xmlCommon.SetEndElement();
 
@@ -1045,12 +1045,12 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     {
                         xmlCommon.SetStartElement(resourceName);
                         xmlCommon.SetStartElement("ProcessList");
-                        List<AnalyzeProcessInfo> analyzeProcessInfos2 = daoAnalyzeProcessInfo.ReadByResourceName(resourceName);
+                        List<AnalyzeProcessInfo> analyzeProcessInfos = daoAnalyzeProcessInfo.ReadByResourceName(resourceName);
                         // The ProcessList and resource elements are closed only inside this
                         // branch, so a null record list would leave them open.
-                        if (analyzeProcessInfos2 != null)
+                        if (analyzeProcessInfos != null)
                         {
-                            foreach (AnalyzeProcessInfo analyzeProcessInfo in analyzeProcessInfos2)
+                            foreach (AnalyzeProcessInfo analyzeProcessInfo in analyzeProcessInfos)
                             {
                                 // CreationDate is expected to start with yyyyMMddHHmmss. Example:
                                 // "20240101123045..." becomes "2024/01/01 12:30:45". Shorter
