@@ -1349,8 +1349,8 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             }
 
             // 前回起動時のフラグをクリア
-            IEnumerable<AnalyzeDiskInfo> analyzeDiskInfos_1 = daoAnalyzeDiskInfo.Enumerate();
-            foreach (AnalyzeDiskInfo analyzeDiskInfo in analyzeDiskInfos_1)
+            IEnumerable<AnalyzeDiskInfo> analyzeDiskInfos = daoAnalyzeDiskInfo.Enumerate();
+            foreach (AnalyzeDiskInfo analyzeDiskInfo in analyzeDiskInfos)
             {
                 // 直近回のフラグを更新
                 analyzeDiskInfo.DiskFragment.OldErrorFlag = analyzeDiskInfo.DiskFragment.ErrorFlag;
@@ -1363,10 +1363,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(tableName.ToString(), collectList);
             // ディスク情報を取得した後の処理
             // AnalyzeDiskInfo登録／更新
-            foreach (List<ITable> lastDiskList_1 in tableList)
+            foreach (List<ITable> diskInfoList in tableList)
             {
                 // Disk
-                foreach (ITable table in lastDiskList_1)
+                foreach (ITable table in diskInfoList)
                 {
                     Disk disk = (Disk)table;
                     if (!string.IsNullOrEmpty(disk.DriveLetter))
@@ -1383,9 +1383,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
                         daoAnalyzeDiskInfo.Update(analyzeDiskInfo);
                     } // end if DriveLetter is not empty
-                } // end foreach (ITable table in lastDiskList_1)
-                this.lastDiskList = lastDiskList_1;
-            } // end foreach (List<ITable> lastDiskList_1 in tableList)
+                } // end foreach (ITable table in diskInfoList)
+                this.lastDiskList = diskInfoList;
+            } // end foreach (List<ITable> diskInfoList in tableList)
             LogUtilCLP.Trace("CheckDiskResource " + Resource.MethodEnd);
         }
 
