@@ -717,8 +717,8 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 // The leak threshold is the first recorded size grown by the configured
                 // percentage. Example: InitSize 200000 and rate 50 give 200000 × 1.5 = 300000, so
                 // MaxSize must reach 300000 once the growth count is met.
-                double checkRate = analyzeProcessInfo.MemoryLeak.InitSize * (1 + sgMemoryLeakCheckRate / 100.0);
-                if (analyzeProcessInfo.MemoryLeak.MaxSize >= checkRate)
+                double checkSize = analyzeProcessInfo.MemoryLeak.InitSize * (1 + sgMemoryLeakCheckRate / 100.0);
+                if (analyzeProcessInfo.MemoryLeak.MaxSize >= checkSize)
                 {
                     analyzeProcessInfo.MemoryLeak.ErrorFlag = true;
                     if (!analyzeProcessInfo.MemoryLeak.OldErrorFlag)
@@ -1201,23 +1201,23 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
         /// <returns>true:無視対象プロセス</returns>
         private bool IsIgnoreProcess(List<string> ignoreProcessList, string pName, string commandName, string pArg)
         {
-            string concatPark = "";
+            string nameWithArg = "";
             // The name with arguments appended is tried first, then the bare name, then the
             // caption; any exact match ignores the process.
             if (pArg.Length != 0)
             {
-                concatPark = pName + pArg;
+                nameWithArg = pName + pArg;
             }
             else
             {
                 // 初期値に設定
-                concatPark = pName;
+                nameWithArg = pName;
             }
             foreach (string ignoreProcess in ignoreProcessList)
             {
-                if (ignoreProcess.Equals(concatPark))
+                if (ignoreProcess.Equals(nameWithArg))
                 {
-                    LogUtilCLP.Trace(string.Format(Resource.FoundIgnoreProcess_1, concatPark, ignoreProcess));
+                    LogUtilCLP.Trace(string.Format(Resource.FoundIgnoreProcess_1, nameWithArg, ignoreProcess));
                     return true;
                 }
                 if (ignoreProcess.Equals(pName))
