@@ -327,10 +327,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 daoAnalyzeSystemInfo.Update(analyzeSystemInfo);
             }
             // システム情報取得
-            TableName tableName = TableName.OSystem;
             // Samples are grouped per collection; each sample is checked in order and saved at
             // once, so counts carry across samples and runs.
-            List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(tableName.ToString(), collectList);
+            List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(TableName.OSystem.ToString(), collectList);
             foreach (List<ITable> lastSystemList in tableList)
             {
                 foreach (ITable table in lastSystemList)
@@ -563,8 +562,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             } // end foreach (AnalyzeProcessInfo analyzeProcessInfo in analyzeProcessInfos)              
             #endregion
             // プロセス情報取得
-            TableName tableName = TableName.Process;
-            List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(tableName.ToString(), collectList);
+            List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(TableName.Process.ToString(), collectList);
             #region プロセス情報を取得した後の処理
             // AnalyzeProcessInfo登録／更新
             string configName = sgProcessName;
@@ -1359,8 +1357,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             }
 
             // ディスク情報取得
-            TableName tableName = TableName.Disk;
-            List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(tableName.ToString(), collectList);
+            List<List<ITable>> tableList = CollectInfoList.GetCollectInfos(TableName.Disk.ToString(), collectList);
             // ディスク情報を取得した後の処理
             // AnalyzeDiskInfo登録／更新
             foreach (List<ITable> diskInfoList in tableList)
