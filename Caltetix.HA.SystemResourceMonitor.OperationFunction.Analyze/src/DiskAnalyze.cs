@@ -483,20 +483,20 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
 
                     //　リソースで設定しているドライブレターと監視対象のドライブレター情報をもらってくる
                     char captureDriveLetter = diskMonCapa.DriveLetter.ToUpper()[0];
-                    foreach (OptionValues mountList in sgMountList)
+                    foreach (OptionValues sgMount in sgMountList)
                     {
-                        string driveLetter = mountList.GetValue("MOUNT_POINT");
+                        string driveLetter = sgMount.GetValue("MOUNT_POINT");
                         if (string.IsNullOrEmpty(driveLetter))
                         {
                             continue;
                         }
-                        char temporaryDriveLetter = driveLetter.ToUpper()[0];
+                        char configDriveLetter = driveLetter.ToUpper()[0];
 
-                        if (captureDriveLetter.Equals(temporaryDriveLetter))
+                        if (captureDriveLetter.Equals(configDriveLetter))
                         {
                             // The first matching mount entry wins. Later entries with the same
                             // letter are ignored for this sample.
-                            CheckDiskCapacity(analyzeDiskCapacityInfo, diskMonCapa, mountList);
+                            CheckDiskCapacity(analyzeDiskCapacityInfo, diskMonCapa, sgMount);
                             daoAnalyzeDiskCapacityInfo.Update(analyzeDiskCapacityInfo);
                             break;
                         }
@@ -644,9 +644,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     // The drive size is converted back to MB so that the message shows the same
                     // unit as the configured limit.
                     ulong driveSize = diskMonCapa.TotalSize / 1024 / 1024;
-                    long diskSize = long.Parse(sgMount.GetParameter("SIZE", "NOTICE_CHECK"));
-                    LogUtilCLP.Warn(string.Format(Resource.NoticeCheckIsOverThanTotalDiskSize, sgMountValue, diskSize.ToString(), driveSize));
-                    LogUtilCLP.EventLog(0x80004F7F, true, new string[] { sgMountValue, diskSize.ToString(), driveSize.ToString() });
+                    long checkSize = long.Parse(sgMount.GetParameter("SIZE", "NOTICE_CHECK"));
+                    LogUtilCLP.Warn(string.Format(Resource.NoticeCheckIsOverThanTotalDiskSize, sgMountValue, checkSize.ToString(), driveSize));
+                    LogUtilCLP.EventLog(0x80004F7F, true, new string[] { sgMountValue, checkSize.ToString(), driveSize.ToString() });
                 }
                 //  SIGMASYSTEM設定値の容量下限値が全体のディスク容量を上回っていたときにエラー
                 //  1回のみ出力を行う
@@ -655,9 +655,9 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 {
                     analyzeDiskCapacityInfo.DiskCapacity.SgWarningDiskSizeError = true;
                     ulong driveSize = diskMonCapa.TotalSize / 1024 / 1024;
-                    long diskSize = long.Parse(sgMount.GetParameter("SIZE", "WARNING_CHECK"));
-                    LogUtilCLP.Warn(string.Format(Resource.WarningCheckIsOverThanTotalDiskSize, sgMountValue, diskSize.ToString(), driveSize));
-                    LogUtilCLP.EventLog(0x80004F80, true, new string[] { sgMountValue, diskSize.ToString(), driveSize.ToString() });
+                    long checkSize = long.Parse(sgMount.GetParameter("SIZE", "WARNING_CHECK"));
+                    LogUtilCLP.Warn(string.Format(Resource.WarningCheckIsOverThanTotalDiskSize, sgMountValue, checkSize.ToString(), driveSize));
+                    LogUtilCLP.EventLog(0x80004F80, true, new string[] { sgMountValue, checkSize.ToString(), driveSize.ToString() });
                 }
             }
 
