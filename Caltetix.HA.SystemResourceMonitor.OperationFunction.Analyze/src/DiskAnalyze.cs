@@ -195,9 +195,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
             // under the install path, which is created if it is missing.
             if (!Directory.Exists(outputPath))
             {
-                string path = Common.GetInstallPath();
-
-                string diskDataOutputFolder = Path.Combine(path, "data");
+                string diskDataOutputFolder = Path.Combine(Common.GetInstallPath(), "data");
                 if (!Directory.Exists(diskDataOutputFolder))
                 {
                     Directory.CreateDirectory(diskDataOutputFolder);
