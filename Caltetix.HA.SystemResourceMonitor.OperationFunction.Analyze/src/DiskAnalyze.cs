@@ -254,10 +254,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             // CurrentSize, MinSize, InitSize and TotalSize hold byte values, since
                             // they are compared with the byte limits above. Dividing by 1024 gives
                             // KB. For example, 1,073,741,824 becomes 1,048,576.
-                            ulong currentSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.CurrentSize / 1024;  //MB->KB
-                            ulong sizeMinSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.MinSize / 1024;  //MB->KB
-                            ulong sizeInitSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.InitSize / 1024;  //MB->KB
-                            ulong totalSize = analyzeDiskCapacityInfo.DiskCapacity.TotalSize / 1024;  //MB->KB
+                            ulong currentSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.CurrentSize / Common.Unit;  //MB->KB
+                            ulong sizeMinSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.MinSize / Common.Unit;  //MB->KB
+                            ulong sizeInitSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.InitSize / Common.Unit;  //MB->KB
+                            ulong totalSize = analyzeDiskCapacityInfo.DiskCapacity.TotalSize / Common.Unit;  //MB->KB
 
                             xmlCommon.SetStartElement("Mount");
                             xmlCommon.SetElementString("MountPoint", analyzeDiskCapacityInfo.DriveLetter);
@@ -600,8 +600,8 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                 // Limits are configured in MB and turned into bytes so they can be compared with
                 // the collected byte values. For example, 500 MB becomes 500 * 1024 * 1024 =
                 // 524,288,000 bytes.
-                sgSizeNotice = ulong.Parse(sgMount.GetParameter("SIZE", "NOTICE_CHECK")) * 1024 * 1024;
-                sgSizeWarning = ulong.Parse(sgMount.GetParameter("SIZE", "WARNING_CHECK")) * 1024 * 1024;
+                sgSizeNotice = ulong.Parse(sgMount.GetParameter("SIZE", "NOTICE_CHECK")) * Common.Unit * Common.Unit;
+                sgSizeWarning = ulong.Parse(sgMount.GetParameter("SIZE", "WARNING_CHECK")) * Common.Unit * Common.Unit;
                 sgSizeCount = uint.Parse(sgMount.GetParameter("SIZE", "NOTICE_CHECK_COUNT"));
             }
             if ((sgSizeNotice != 0) && (sgSizeCount != 0))
@@ -641,7 +641,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     analyzeDiskCapacityInfo.DiskCapacity.SgNoticeDiskSizeError = true;
                     // The drive size is converted back to MB so that the message shows the same
                     // unit as the configured limit.
-                    ulong driveSize = diskMonCapa.TotalSize / 1024 / 1024;
+                    ulong driveSize = diskMonCapa.TotalSize / Common.Unit / Common.Unit;
                     long checkSize = long.Parse(sgMount.GetParameter("SIZE", "NOTICE_CHECK"));
                     LogUtilCLP.Warn(string.Format(Resource.NoticeCheckIsOverThanTotalDiskSize, sgMountValue, checkSize.ToString(), driveSize));
                     LogUtilCLP.EventLog(0x80004F7F, true, new string[] { sgMountValue, checkSize.ToString(), driveSize.ToString() });
@@ -652,7 +652,7 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                     && (diskMonCapa.TotalSize < sgSizeWarning))
                 {
                     analyzeDiskCapacityInfo.DiskCapacity.SgWarningDiskSizeError = true;
-                    ulong driveSize = diskMonCapa.TotalSize / 1024 / 1024;
+                    ulong driveSize = diskMonCapa.TotalSize / Common.Unit / Common.Unit;
                     long checkSize = long.Parse(sgMount.GetParameter("SIZE", "WARNING_CHECK"));
                     LogUtilCLP.Warn(string.Format(Resource.WarningCheckIsOverThanTotalDiskSize, sgMountValue, checkSize.ToString(), driveSize));
                     LogUtilCLP.EventLog(0x80004F80, true, new string[] { sgMountValue, checkSize.ToString(), driveSize.ToString() });
