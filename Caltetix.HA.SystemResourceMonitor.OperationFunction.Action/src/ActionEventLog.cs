@@ -139,17 +139,17 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
         /// <summary>
         /// Output the event log(for disk)
         /// </summary>
-        /// <param name="eventLogLebel">Information of log</param>
+        /// <param name="eventLogLevel">Information of log</param>
         /// <param name="outputMessage">Output message</param>
         /// <param name="isEventLogger">Information of the event log</param>
-        private static void OutPutEventLog(string eventLogLebel, string outputMessage, bool isEventLogger)
+        private static void OutPutEventLog(string eventLogLevel, string outputMessage, bool isEventLogger)
         {
             try 
             {
                 LogUtilCLP.Trace(String.Format(Resource.MethodStart, CommonConstant.className_ActionEventLog, CommonConstant.methodName_OutPutEventLog));
                 // An unknown or null level falls to the default case and writes nothing. FATAL is
                 // logged at error level, the same as ERROR.
-                switch (eventLogLebel)
+                switch (eventLogLevel)
                 {
                     case "INFO":
                         LogUtilCLP.Info(outputMessage);
