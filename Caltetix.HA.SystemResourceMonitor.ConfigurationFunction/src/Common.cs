@@ -11,7 +11,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary>
         /// [string]に変換します
         /// </summary>
-        /// <param name="obj">值オブジェクト</param>
+        /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合は空文字、ある場合は要素value</returns>
         internal static string GetValueToString(Dictionary<string, string> obj, string key)
@@ -48,7 +48,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary>
         /// [ushort]に変換します
         /// </summary>
-        /// <param name="obj">值オブジェクト</param>
+        /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合は0、ある場合は要素value</returns>
         internal static ushort GetValueToUInt16(Dictionary<string, string> obj, string key)
@@ -63,7 +63,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary>
         /// [short]に変換します
         /// </summary>
-        /// <param name="obj">值オブジェクト</param>
+        /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合は0、ある場合は要素value</returns>
         internal static short GetValueToInt16(Dictionary<string, string> obj, string key)
@@ -76,7 +76,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary>
         /// [uint]に変換します
         /// </summary>
-        /// <param name="obj">值オブジェクト</param>
+        /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合は0、ある場合は要素value</returns>
         internal static uint GetValueToUInt32(Dictionary<string, string> obj, string key)
@@ -89,7 +89,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary>
         /// [ulong]に変換します
         /// </summary>
-        /// <param name="obj">值オブジェクト</param>
+        /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合は0、ある場合は要素value</returns>
         internal static ulong GetValueToUInt64(Dictionary<string, string> obj, string key)
@@ -104,7 +104,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary>
         /// [bool]に変換します
         /// </summary>
-        /// <param name="obj">值オブジェクト</param>
+        /// <param name="obj">値オブジェクト</param>
         /// <param name="key">欲しい値の名前</param>
         /// <returns>値オブジェクトが無い場合はfalse、ある場合は要素value</returns>
         internal static bool GetValueToBool(Dictionary<string, string> obj, string key)
