@@ -254,10 +254,10 @@ namespace Caltetix.HA.SystemResourceMonitor.OperationFunction
                             // CurrentSize, MinSize, InitSize and TotalSize hold byte values, since
                             // they are compared with the byte limits above. Dividing by 1024 gives
                             // KB. For example, 1,073,741,824 becomes 1,048,576.
-                            ulong currentSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.CurrentSize / Common.Unit;  //MB->KB
-                            ulong sizeMinSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.MinSize / Common.Unit;  //MB->KB
-                            ulong sizeInitSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.InitSize / Common.Unit;  //MB->KB
-                            ulong totalSize = analyzeDiskCapacityInfo.DiskCapacity.TotalSize / Common.Unit;  //MB->KB
+                            ulong currentSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.CurrentSize / Common.Unit;  //Byte->KB
+                            ulong sizeMinSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.MinSize / Common.Unit;  //Byte->KB
+                            ulong sizeInitSize = analyzeDiskCapacityInfo.DiskCapacity.DiskCapacitySize.InitSize / Common.Unit;  //Byte->KB
+                            ulong totalSize = analyzeDiskCapacityInfo.DiskCapacity.TotalSize / Common.Unit;  //Byte->KB
 
                             xmlCommon.SetStartElement("Mount");
                             xmlCommon.SetElementString("MountPoint", analyzeDiskCapacityInfo.DriveLetter);
