@@ -445,7 +445,7 @@ namespace Caltetix.HA.SystemResourceMonitor.SrmadminFunction
 
         /// <summary>
         /// 指定した時間までサービスの状態変化を待つ。
-        /// 指定時間は、WaitForForStatusメソッドのargsの値をmsec単位に変換する必要がある。<br />
+        /// 指定時間は、WaitForStatusメソッドのargsの値をmsec単位に変換する必要がある。<br />
         /// 参照：http://go.microsoft.com/fwlink/?linkid=20991&clcid=0x409
         /// </summary>
         /// <param name="sc">ServiceController</param>
