@@ -136,7 +136,7 @@ namespace Caltetix.HA.SystemResourceMonitor.ConfigurationFunction
         /// <summary> OSタイプ / OSの種類 </summary>
         public ushort OSType { get; private set; }
 
-        /// <summary> OSExtendedTypeが“その他“の値を取る場合の、OS（オペレーティングシステム）のタイプの記述 </summary>
+        /// <summary> OSTypeが“その他“の値を取る場合の、OS（オペレーティングシステム）のタイプの記述 </summary>
         public string OtherTypeDescription { get; private set; }
 
         /// <summary> Plus PackのGUID（Global Unique Identifier） </summary>
